@@ -1,0 +1,36 @@
+/*
+ * Holds the debug-mode repository, error handler and event handler that it receives through its
+ * constructor. It implements IUpdateComponentBreakpointsService.
+ */
+using AgentModel;
+using AgentModel.Contract;
+
+using EditorModule.MessageSystem;
+using EditorModule.Messages.CommandResults.OnlineMode;
+using EditorModule.Messages.Events.OnlineMode;
+
+using FunctionalProgramming;
+
+using StEditor.Application.Domain.DebugMode;
+using StEditor.Application.Domain.DebugMode.Commands;
+using StEditor.Application.Messages.DebugModeRepository;
+
+namespace StEditor.Application.ApplicationLayer.Debug;
+
+internal sealed class UpdateComponentBreakpointsService : IUpdateComponentBreakpointsService
+{
+  private readonly IRepositoryAgent<DebugMode> _debugModeRepository;
+  private readonly IAgent<Exception> _errorHandler;
+  private readonly IEventHandler _eventHandler;
+
+  /// <summary>
+  /// All three dependencies come from the container and are kept as readonly fields for the
+  /// object's lifetime.
+  /// </summary>
+  public UpdateComponentBreakpointsService(IRepositoryAgent<DebugMode> debugModeRepository, IAgent<Exception> errorHandler, IEventHandler eventHandler)
+  {
+    _debugModeRepository = debugModeRepository;
+    _errorHandler = errorHandler;
+    _eventHandler = eventHandler;
+  }
+}

@@ -1,0 +1,16 @@
+/*
+ * Creates a new program, function or function block from its name, a component id chosen by the
+ * caller and the project path. Each method reports a CreateComponentResult through the
+ * return-address header.
+ */
+using EditorModule.MessageSystem.CommandHeaders;
+using EditorModule.Messages.CommandResults;
+
+namespace StEditor.Application.ApplicationLayer;
+
+public interface IAddNewComponentService
+{
+    Task CreateNewProgram(string programName, Guid programComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header);
+    Task CreateNewFunction(string functionName, Guid functionComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header);
+    Task CreateNewFunctionBlock(string functionBlockName, Guid functionComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header);
+}

@@ -1,0 +1,12 @@
+/*
+ * Sets an online variable's prepared value, optionally forced, through the given proxy and
+ * presenter agents.
+ */
+using AgentModel.Contract;
+using StEditor.Application.Messages;
+
+namespace StEditor.Application.ApplicationLayer;
+public interface IChangeOnlineVariableService
+{
+    Task ChangePreparedValue(Guid variableUId, string value, bool isForced, IAgent<IOnlineVariableProxyMessage> proxy, IAgent presenter);
+}

@@ -1,0 +1,12 @@
+/*
+ * Starts reading online variables into the supplied channel. delayMs defaults to 100, and a
+ * cancellation token is optional.
+ */
+using EditorModule.Messages.OnlineMode;
+using System.Threading.Channels;
+
+namespace StEditor.Application.ApplicationLayer;
+public interface IOnlineVariableAdapter
+{
+    Task StartReadVariables(Channel<OnlineVariable> channelVariables, int delayMs = 100, CancellationToken cancellationToken = default);
+}

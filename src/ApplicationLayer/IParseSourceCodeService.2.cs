@@ -1,0 +1,20 @@
+using StEditor.Application.BoundaryObjects;
+
+namespace StEditor.Application.ApplicationLayer;
+
+/// <summary>
+/// Function parsing also returns a return value, which the other component kinds do not carry.
+/// </summary>
+public interface IParseSourceCodeService
+{
+    ComponentDataWithReturnValue ParseFunction(string sourceCode);
+
+    ComponentData ParseFunctionBlock(string sourceCode);
+
+    ComponentData ParseProgram(string sourceCode);
+
+    /// <summary>
+    /// returnType is only meaningful for component types that have one, such as functions.
+    /// </summary>
+    string Format(string componentType, string instanceName, string content, string? returnType = null);
+}

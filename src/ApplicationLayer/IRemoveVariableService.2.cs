@@ -1,0 +1,12 @@
+using StEditor.Application.Messages.VariableEditorPresenter;
+
+namespace StEditor.Application.ApplicationLayer
+{
+    /// <summary>
+    /// Deletes the variable that the command identifies.
+    /// </summary>
+    public interface IRemoveVariableService
+    {
+        Task Handle(RemoveVariableByUId command);
+    }
+}

@@ -1,0 +1,16 @@
+/*
+ * Event announcing that a program was created. It carries the program's source code as a string.
+ */
+using AgentModel;
+
+namespace StEditor.Application.Domain.Events;
+
+internal sealed class ProgramCreated : DomainEvent
+{
+    public ProgramCreated(string sourceCode)
+    {
+        this.SourceCode = sourceCode;
+    }
+
+    public string SourceCode { get; }
+}

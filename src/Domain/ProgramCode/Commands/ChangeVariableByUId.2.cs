@@ -1,0 +1,46 @@
+using AgentModel;
+
+namespace StEditor.Application.Domain.ProgramCode.Commands
+{
+    /// <summary>
+    /// Command that replaces every editable field of the variable with this id in one step.
+    /// </summary>
+    internal sealed class ChangeVariableByUId : AggregateCommand
+    {
+        internal Guid VariableUId { get; }
+
+        internal string VariableName { get;}
+
+        internal VariableScope VariableScope { get;}
+
+        internal string VariableTypeName { get;}
+
+        internal object DefaultValue { get; }
+
+        internal VariableProperty VariableProperty { get; }
+
+        internal string Comment { get; }
+
+        /// <summary>
+        /// The default value may be omitted and is then null, so handlers must accept a missing
+        /// default.
+        /// </summary>
+        internal ChangeVariableByUId(
+            Guid variableUId, 
+            string variableName,
+            string variableTypeName,
+            string comment,
+            VariableScope variableScope, 
+            VariableProperty variableProperty, 
+            object defaultValue = null)
+        {
+            this.VariableUId = variableUId;
+            this.VariableName = variableName;
+            this.VariableScope = variableScope;
+            this.VariableTypeName = variableTypeName;
+            this.DefaultValue = defaultValue;
+            this.VariableProperty = variableProperty;
+            this.Comment = comment;
+        }
+    }
+}

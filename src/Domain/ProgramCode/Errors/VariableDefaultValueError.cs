@@ -1,0 +1,11 @@
+/*
+ * Variable error that carries the rejected default value. Equality is inherited unchanged, so it
+ * compares only the message and the variable UId, not InvalidValue.
+ */
+namespace StEditor.Application.Domain.ProgramCode.Errors;
+
+internal sealed class VariableDefaultValueError(string message, Guid variableUId, string variableName, object invalidValue)
+    : VariableError(message, variableUId, variableName)
+{
+    internal object InvalidValue { get; } = invalidValue;
+}

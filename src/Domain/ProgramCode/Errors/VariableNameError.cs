@@ -1,0 +1,7 @@
+/*
+ * Variable error about a variable's name. It adds no data to the base.
+ */
+namespace StEditor.Application.Domain.ProgramCode.Errors;
+
+internal sealed class VariableNameError(string message, Guid variableUId, string variableName)
+    : VariableError(message, variableUId, variableName);

@@ -1,0 +1,9 @@
+/*
+ * Variable error naming the rejected scope. InvalidScope plays no part in equality.
+ */
+namespace StEditor.Application.Domain.ProgramCode.Errors;
+
+internal sealed class VariableScopeError(string message, Guid variableUId, string variableName, VariableScope invalidScope) : VariableError(message, variableUId, variableName)
+{
+    internal VariableScope InvalidScope { get; } = invalidScope;
+}

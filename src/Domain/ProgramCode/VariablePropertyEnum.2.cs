@@ -1,0 +1,12 @@
+namespace StEditor.Application.Domain.ProgramCode;
+
+/// <summary>
+/// None must stay first, because it is the default value of the enum.
+/// </summary>
+public enum VariablePropertyEnum
+{
+    None,
+    Constant,
+    Retain,
+    Persistent
+}

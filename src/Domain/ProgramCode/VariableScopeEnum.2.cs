@@ -1,0 +1,14 @@
+namespace StEditor.Application.Domain.ProgramCode;
+
+/// <summary>
+/// Var must stay first, because it is the default value of the enum.
+/// </summary>
+public enum VariableScopeEnum
+{
+    Var,
+    VarInput,
+    VarOutput,
+    VarInOut,
+    VarTemp,
+    VarStat,
+}

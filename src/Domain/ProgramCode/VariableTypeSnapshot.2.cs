@@ -1,0 +1,36 @@
+namespace StEditor.Application.Domain.ProgramCode;
+
+/// <summary>
+/// Plain data carrier used to rebuild a VariableType. It has no equality of its own, and the
+/// rebuild checks the same invariants as the constructor.
+/// </summary>
+internal sealed class VariableTypeSnapshot
+{
+    internal string Name { get; }
+    internal string? BaseTypeName { get; }
+    internal int? Size { get; }
+    internal Type Type { get; }
+    internal IComparable MinValue { get; }
+    internal IComparable MaxValue { get; }
+    internal object DefaultValue { get; }
+
+    internal VariableTypeSnapshot
+    (
+        string name,
+        string? baseTypeName,
+        int? size,
+        Type type,
+        IComparable minValue,
+        IComparable maxValue,
+        object defaultValue
+    )
+    {
+        Name = name;
+        BaseTypeName = baseTypeName;
+        Size = size;
+        Type = type;
+        MinValue = minValue;
+        MaxValue = maxValue;
+        DefaultValue = defaultValue;
+    }
+}

@@ -1,0 +1,34 @@
+/*
+ * Immutable description of a variable's type: its own name, base type name, optional size, CLR
+ * Type, optional comparable bounds and default value. All of these are fixed in the constructor
+ * and never change afterwards.
+ */
+namespace StEditor.Application.Domain.ProgramCode
+{
+internal sealed class VariableTypeSnapshot
+{
+    internal string Name { get; }
+    internal string BaseTypeName { get; }
+    /// <summary>
+    /// Nullable. The constructor stores whatever is passed, including null.
+    /// </summary>
+    internal int? Size  { get;}
+    internal Type Type { get; }
+    internal IComparable? MinValue { get; }
+    internal IComparable? MaxValue  { get;}
+    internal object? DefaultValue  { get;}
+    
+    internal VariableTypeSnapshot(string name, string baseTypeName, int? size, Type type, IComparable? minValue, 
+        IComparable? maxValue,
+                                  object? defaultValue)
+    {
+        Name = name;
+        BaseTypeName = baseTypeName;
+        Size = size;
+        Type = type;
+        MinValue = minValue;
+        MaxValue = maxValue;
+        DefaultValue = defaultValue;
+    }
+}
+}

@@ -1,0 +1,27 @@
+/*
+ * A repository request to change the function found by its component UId. Update receives the
+ * Function and returns a Task. The handler, success callback and failure callback are all optional
+ * and default to null, so whoever receives this message must allow for any of them to be absent.
+ */
+using AgentModel;
+using StEditor.Application.Domain.Function;
+
+namespace StEditor.Application.Messages.FunctionRepository;
+
+internal sealed class UpdateFunctionByComponentUId
+{
+    internal Guid ComponentUId { get; }
+    public Func<Function, Task> Update { get; }
+    public DomainEventHandler? Handler { get; }
+    public Func<Task>? OnSuccess { get; }
+    public Func<Exception, Task>? OnFailure { get; }
+    internal UpdateFunctionByComponentUId(Guid componentUId, Func<Function, Task> update,
+        DomainEventHandler? handler = null, Func<Task>? onSuccess = null, Func<Exception, Task>? onFailure = null)
+    {
+        ComponentUId = componentUId;
+        Update = update;
+        Handler = handler;
+        OnSuccess = onSuccess;
+        OnFailure = onFailure;
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * A message that names, by UId, the online variable whose prepared value is to be reset.
+ */
+namespace StEditor.Application.Messages.OnlineVariablesMessage
+{
+    public sealed class ResetVariablePreparedValue
+    {
+        public Guid VariableUId { get; }
+
+        public ResetVariablePreparedValue(Guid variableUId)
+        {
+            VariableUId = variableUId;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+/*
+ * A message that carries the current online variables as an ImmutableArray. A default array would
+ * be stored unchanged, because the constructor checks nothing.
+ */
+using System.Collections.Immutable;
+using EditorModule.Messages.OnlineMode;
+
+namespace StEditor.Application.Messages.OnlineVariablesMessage;
+
+public sealed class UpdateOnlineVariables
+{
+    public ImmutableArray<OnlineVariable> Variables { get; }
+
+    public UpdateOnlineVariables(ImmutableArray<OnlineVariable> variables)
+    {
+        Variables = variables;
+    }
+}

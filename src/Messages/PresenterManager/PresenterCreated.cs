@@ -1,0 +1,21 @@
+/*
+ * A notice that a component's presenter agent and variable presenter agent exist. Anyone can build
+ * it, but only this assembly can read its properties.
+ */
+using AgentModel.Contract;
+
+namespace StEditor.Application.Messages.PresenterManager;
+
+public sealed class PresenterCreated
+{
+    internal Guid ComponentUId { get; }
+    internal IAgent Presenter { get; }
+    internal IAgent VariablePresenter { get; }
+
+    public PresenterCreated(Guid componentUId, IAgent presenter, IAgent variablePresenter)
+    {
+        ComponentUId = componentUId;
+        Presenter = presenter;
+        VariablePresenter = variablePresenter;
+    }
+}

@@ -1,0 +1,22 @@
+/*
+ * Asks for a component to be removed by UId, and passes along a domain event handler that travels
+ * with the request.
+ */
+using AgentModel;
+using StEditor.Application.ApplicationLayer;
+using System;
+
+namespace StEditor.Application.Messages
+{
+    internal sealed class RemoveComponentByComponentUId
+    {
+        internal Guid ComponentUId { get; }
+        public DomainEventHandler Handler { get; }
+
+        public RemoveComponentByComponentUId(Guid componentUId, DomainEventHandler handler)
+        {
+            ComponentUId = componentUId;
+            Handler = handler;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+/*
+ * Asks for the repository to be reset, with an optional async callback that defaults to null.
+ */
+using FunctionalProgramming;
+using System.Threading.Tasks;
+
+namespace StEditor.Application.Messages
+{
+    internal class ResetRepository
+    {
+        internal Option<System.Func<Task>> OnReseted { get; }
+
+        internal ResetRepository(System.Func<Task> onReseted = null)
+        {
+            OnReseted = onReseted;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+/*
+ * A notice that carries a new name and the file name it belongs to.
+ */
+namespace StEditor.Application.Messages;
+
+public class UpdateName
+{
+    public string NewName { get; }
+    public string FileName { get; }
+
+    /// <summary>
+    /// The newTitle argument is stored as NewName.
+    /// </summary>
+    internal UpdateName(string newTitle, string fileName)
+    {
+        NewName = newTitle;
+        FileName = fileName;
+    }
+}

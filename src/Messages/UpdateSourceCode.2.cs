@@ -1,0 +1,14 @@
+namespace StEditor.Application.Messages;
+
+/// <summary>
+/// Message that carries the whole new source code text to show.
+/// </summary>
+public sealed class UpdateSourceCode
+{
+    public string NewSourceCode { get; }
+
+    internal UpdateSourceCode(string newSourceCode)
+    {
+        this.NewSourceCode = newSourceCode;
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * A notice that carries new source code text for an editor view.
+ */
+namespace StEditor.Application.Messages;
+
+public sealed class UpdateSourceCode
+{
+    public string NewSourceCode { get; }
+
+    internal UpdateSourceCode(string newSourceCode)
+    {
+        NewSourceCode = newSourceCode;
+    }
+}

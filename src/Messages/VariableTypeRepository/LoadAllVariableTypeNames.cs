@@ -1,0 +1,15 @@
+/*
+ * A marker message with no data, where the type alone says what is asked; only this assembly can
+ * create it.
+ */
+using AgentModel;
+
+namespace StEditor.Application.Messages.VariableTypeRepository
+{
+    internal sealed class LoadAllVariableTypeNames
+    {
+        internal LoadAllVariableTypeNames()
+        {
+        }
+    }
+}

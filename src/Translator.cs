@@ -19,6 +19,8 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.Linq;
 using OnlineMode = EditorModule.Messages.OnlineMode;
+using VariableScope = EditorModule.Messages.VariableScope;
+using VariableProperty = EditorModule.Messages.VariableProperty;
 
 namespace StEditor.Application
 {
@@ -28,9 +30,9 @@ namespace StEditor.Application
         /// Scope and property go through the private enum switches, so a value outside the listed
         /// members throws NotSupportedException instead of producing a variable.
         /// </summary>
-        internal static Variable To(VariableSnapshot v)
+        internal static EditorModule.Messages.Variable To(VariableSnapshot v)
         {
-            return new Variable()
+            return new EditorModule.Messages.Variable()
             {
                 Name = v.Name,
                 TypeName = v.TypeName,

@@ -30,6 +30,9 @@ using EditorModule.Messages.CommandResults;
 using AgentModel;
 using AgentModel.Contract;
 using UniformResourceName;
+using CreateProgram = StEditor.Application.Messages.ProgramCodeRepository.CreateProgram;
+using CreateFunction = StEditor.Application.Messages.FunctionRepository.CreateFunction;
+using CreateFunctionBlock = StEditor.Application.Messages.FunctionBlockRepository.CreateFunctionBlock;
 
 namespace StEditor.Application.ApplicationLayer
 {
@@ -78,9 +81,9 @@ namespace StEditor.Application.ApplicationLayer
             // UserProjectErrorResult with warning code 0 and the program plugin name is sent, and
             // no repository is contacted.
             return programFileName.Match(
-                programFileName => _programCodeRepo.Send(new CreateProgram(Program.Create(Guid.NewGuid(), new Name(name: programName, fileName: programFileName), programComponentUId),
+                programFileName => _programCodeRepo.Send(new CreateProgram(Program.Create(Guid.NewGuid(), new Name(value: programName, fileName: programFileName), programComponentUId),
                     snapshot => HandleProgramStored(snapshot, header.ReturnChannel)))
-                .Then(() => _programCodeRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(name: programName)).AsOption()
+                .Then(() => _programCodeRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(programName: programName)).AsOption()
                     .Tap(programUids => SendProgramEvent(programUids, programName, programComponentUId, Urn.FromNss(Constants.ProgramPluginName)))
                     .Bind(_ => LoadComponentUIdsByNameFromAllRepositories(programName))
                     .Tap(componentUIds => ProduceNameIntersectionEvents(programComponentUId, programName, componentUIds, Urn.FromNss(Constants.ProgramPluginName)))
@@ -98,7 +101,7 @@ namespace StEditor.Application.ApplicationLayer
             // Uses the same under-260-character limit on the combined path as programs.
             var functionFileName = Prelude.Some(Path.Combine(projectPath, functionName)).Where(functionFileName => functionFileName.Length < 260);
             return functionFileName.Match(
-                functionFileName => _functionRepo.Send(new CreateFunction(Function.Create(Guid.NewGuid(), new Name(name: functionName, fileName: functionFileName), functionComponentUId),
+                functionFileName => _functionRepo.Send(new CreateFunction(Function.Create(Guid.NewGuid(), new Name(value: functionName, fileName: functionFileName), functionComponentUId),
                         snapshot => HandleFunctionStored(snapshot, header.ReturnChannel)))
                     .Then(() => LoadComponentUIdsByNameFromAllRepositories(functionName)
                         .Map(componentUIds => ProduceNameIntersectionEvents(functionComponentUId, functionName, componentUIds, Urn.FromNss(Constants.FunctionPluginName)))),
@@ -114,7 +117,7 @@ namespace StEditor.Application.ApplicationLayer
         {
             var functionBlockFileName = Prelude.Some(Path.Combine(projectPath, functionBlockName)).Where(functionBlockFileName => functionBlockFileName.Length < 260);
             return functionBlockFileName.Match(
-                functionBlockFileName => _functionBlockRepo.Send(new CreateFunctionBlock(FunctionBlock.Create(Guid.NewGuid(), new Name(name: functionBlockName, fileName: functionBlockFileName), functionBlockComponentUId),
+                functionBlockFileName => _functionBlockRepo.Send(new CreateFunctionBlock(FunctionBlock.Create(Guid.NewGuid(), new Name(value: functionBlockName, fileName: functionBlockFileName), functionBlockComponentUId),
                         snapshot => HandleFunctionBlockStored(snapshot, header.ReturnChannel)))
                     .Then(() => LoadComponentUIdsByNameFromAllRepositories(functionBlockName)
                         .Map(componentUIds => ProduceNameIntersectionEvents(functionBlockComponentUId, functionBlockName, componentUIds, Urn.FromNss(Constants.FunctionBlockPluginName)))),
@@ -131,7 +134,7 @@ namespace StEditor.Application.ApplicationLayer
         private Task HandleProgramStored(ProgramSnapshot snapshot, IMessageChannel<CreateComponentResult> channel)
         {
             return Task.WhenAll(
-                    _serializer.Send(new SerializeProgram(snapshot, fileName: snapshot.Name.FileName, content: string.Format(Resources.ProgramSourceCode, snapshot.Name.Value))),
+                    _serializer.Send(new SerializeProgram(snapshot, fileName: snapshot.Name.FileName, sourceCode: string.Format(Resources.ProgramSourceCode, snapshot.Name.Value))),
                     channel.Send(new CreateComponentResult
                     {
                         Component = new ProgramComponent { UniqueId = snapshot.ProgramComponentUId, Name = snapshot.Name.Value },
@@ -149,7 +152,7 @@ namespace StEditor.Application.ApplicationLayer
         private Task HandleFunctionStored(FunctionSnapshot snapshot, IMessageChannel<CreateComponentResult> channel)
         {
             return Task.WhenAll(
-                    _serializer.Send(new SerializeFunction(snapshot, fileName: snapshot.Name.FileName, content: string.Format(Resources.FunctionSourceCode, snapshot.Name.Value))),
+                    _serializer.Send(new SerializeFunction(snapshot, fileName: snapshot.Name.FileName, sourceCode: string.Format(Resources.FunctionSourceCode, snapshot.Name.Value, "void"))),
                     channel.Send(new CreateComponentResult
                     {
                         Component = new FunctionComponent { UniqueId = snapshot.FunctionComponentUId },
@@ -166,7 +169,7 @@ namespace StEditor.Application.ApplicationLayer
         private Task HandleFunctionBlockStored(FunctionBlockSnapshot snapshot, IMessageChannel<CreateComponentResult> channel)
         {
             return Task.WhenAll(
-                    _serializer.Send(new SerializeFunctionBlock(snapshot, fileName: snapshot.Name.FileName, content: string.Format(Resources.FunctionBlockSourceCode, snapshot.Name.Value))),
+                    _serializer.Send(new SerializeFunctionBlock(snapshot, fileName: snapshot.Name.FileName, sourceCode: string.Format(Resources.FunctionBlockSourceCode, snapshot.Name.Value))),
                     channel.Send(new CreateComponentResult
                     {
                         Component = new FunctionBlockComponent { UniqueId = snapshot.FunctionBlockComponentUId },
@@ -187,9 +190,9 @@ namespace StEditor.Application.ApplicationLayer
         {
             return Prelude.Lift<FList<Guid>, FList<Guid>, FList<Guid>, Option<FList<Guid>>>(
                 (programUids, functionUIds, functionBlockUids) => (programUids ?? FList.CreateRange<Guid>()).Concat(functionUIds ?? FList.CreateRange<Guid>()).Concat(functionBlockUids ?? FList.CreateRange<Guid>()).ToFList().AsOption())(
-                _programCodeRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(name: componentName)),
-                _functionRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(name: componentName)),
-                _functionBlockRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(name: componentName))
+                _programCodeRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(programName: componentName)),
+                _functionRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(programName: componentName)),
+                _functionBlockRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(programName: componentName))
             );
         }
 
@@ -211,18 +214,18 @@ namespace StEditor.Application.ApplicationLayer
 
         /// <summary>
         /// Builds a new producer on each call, bound to this component's UId, name and plugin URN.
-        /// The UIds found by name go in as fileOffsets, and duplicationReferences is always empty.
+        /// The UIds found by name go in as componentUIdsWithNewName, and componentUIdsWithOldName is always empty.
         /// </summary>
         private Task ProduceNameIntersectionEvents(Guid componentUId, string componentName, FList<Guid> duplicateNameComponentUIds, Urn senderPluginUrn)
         {
             return new NameIntersectionValidationEventProducer(
                     componentUId: componentUId,
-                    componentName: componentName,
-                    senderUrn: senderPluginUrn,
-                    componentUpdatesThrottle: _componentValidationThrottle,
-                    presenterAgent: _presenterManager
+                    newName: componentName,
+                    senderPluginUrn: senderPluginUrn,
+                    componentValidationThrottle: _componentValidationThrottle,
+                    presenterManager: _presenterManager
                 )
-                .Produce(fileOffsets: duplicateNameComponentUIds, duplicationReferences: FList.CreateRange<Guid>());
+                .Produce(componentUIdsWithNewName: duplicateNameComponentUIds, componentUIdsWithOldName: FList.CreateRange<Guid>());
         }
     }
 }

@@ -18,6 +18,8 @@ using StEditor.Application.Messages;
 using StEditor.Application.Messages.ProgramCodeRepository;
 using StEditor.Application.Messages.VariableEditorPresenter;
 using StEditor.Application.Messages.VariableTypeRepository;
+using LoadVariableTypeByName = StEditor.Application.Messages.VariableTypeRepository.LoadVariableTypeByName;
+using AddNewVariable = StEditor.Application.Messages.VariableEditorPresenter.AddNewVariable;
 
 namespace StEditor.Application.ApplicationLayer
 {

@@ -3,6 +3,7 @@
  * holds. Because every call creates a separate instance, each run keeps its own captured location,
  * breakpoints and failure reason.
  */
+using AgentModel;
 using AgentModel.Contract;
 using AgentModel.Implementations.Saga;
 using Ninject;

@@ -9,11 +9,7 @@
  */
 using AgentModel;
 using AgentModel.Contract;
-using AgentModel.Contract.Saga;
-using AgentModel.Endpoint;
 using AgentModel.Implementations.Saga;
-using AgentModel.Implementations.Supervisor;
-using EditorModule.Application;
 using EditorModule.MessageSystem;
 using EditorModule.Messages.Events.OnlineMode;
 using EditorModule.Messages.OnlineMode;
@@ -23,7 +19,6 @@ using Ninject;
 using UniformResourceName;
 
 using DebugModeAggregateMessages = StEditor.Application.Messages.DebugModeRepository;
-using State = AgentModel.Implementations.Saga.State;
 using ProgramCodeRepositoryMessages = StEditor.Application.Messages.ProgramCodeRepository;
 using PresenterManagerMessages = StEditor.Application.Messages.PresenterManager;
 using StEditorPresenterMessages = StEditor.Application.Messages.StEditorPresenter;

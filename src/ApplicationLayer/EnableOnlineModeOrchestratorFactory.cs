@@ -8,10 +8,8 @@
 using AgentModel;
 using AgentModel.Contract;
 using AgentModel.Implementations.Saga;
-using AgentModel.Messages.DataRepository;
 using StEditor.Application.Domain;
 using StEditor.Application.Domain.DebugMode;
-using StEditor.Application.Domain.Error;
 using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Domain.ProgramCode;

@@ -7,12 +7,12 @@
 using System.Collections.Immutable;
 using AgentModel;
 using AgentModel.Contract;
-using AgentModel.Messages.DataRepository;
 using FunctionalProgramming;
 using StEditor.Application.Domain.DebugMode;
-using StEditor.Application.Functions;
 using StEditor.Application.Messages;
 using LanguageServerProxy.Messages;
+using PresenterManager = StEditor.Application.Messages.PresenterManager;
+using DebugModeRepository = StEditor.Application.Messages.DebugModeRepository;
 
 namespace StEditor.Application.ApplicationLayer;
 

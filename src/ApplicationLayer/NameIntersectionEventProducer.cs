@@ -16,6 +16,7 @@ using StEditor.Application.Properties;
 using UniformResourceName;
 using EditorModule.Messages;
 using EditorModule.MessageSystem;
+using PresenterManager = StEditor.Application.Messages.PresenterManager;
 
 namespace StEditor.Application.ApplicationLayer;
 

@@ -21,8 +21,6 @@ using EditorModule.Messages.Events.OnlineMode;
 using UniformResourceName;
 using FunctionalProgramming;
 using EditorModule.MessageSystem;
-using EditorModule.Messages.Commands;
-using EditorModule.Messages.Events.Errors.InstanceInfo;
 using StEditor.Application.BoundaryObjects;
 using StEditor.Application.Domain;
 using StEditor.Application.Domain.DebugMode;

@@ -12,7 +12,6 @@ using StEditor.Application.Messages;
 using ProgramCodeMessages = Messages.VariableEditorPresenter;
 using StEditor.Application.Domain.ProgramCode;
 using StEditor.Application.Domain;
-using StEditor.Application.Infrastructure;
 using EditorModule.Messages.Events;
 
 /// <summary>

@@ -15,7 +15,6 @@ using System.Collections.Immutable;
 using AgentModel;
 using AgentModel.Contract;
 using AgentModel.Implementations.Saga;
-using AgentModel.Implementations.Saga.State;
 using EditorModule.MessageSystem;
 using FunctionalProgramming;
 using static FunctionalProgramming.OptionExtensions;
@@ -25,24 +24,21 @@ using Resources = StEditor.Application.Properties.Resources;
 using UniformResourceName;
 using StEditor.Application.Messages;
 using StEditor.Application.Messages.DebugModeRepository;
-using StEditor.Application.Messages.DocumentRepository;
 using StEditor.Application.Messages.ProgramCodeRepository;
 using StEditor.Application.Messages.FunctionRepository;
 using StEditor.Application.Messages.FunctionBlockRepository;
 
 using Commands = StEditor.Application.Domain.DebugMode.Commands;
 using ProgramCodeCommands = StEditor.Application.Domain.ProgramCode.Commands;
-using StEditor.Application.Messages.SystemMessages;
 using LanguageServerProxy.Messages;
 using StEditor.Application.Messages.PresenterManager;
-using StEditor.Application.Messages.ValidationService;
 using Name = StEditor.Application.Domain.Name;
 using StEditor.Application.Messages.StEditorPresenter;
 using EditorModule.Messages.CommandResults;
 using EditorModule.Messages.Events;
 using LanguageServerProxy.Messages.Commands;
 
-using Constants = StEditor.Application.Messages.Constants;
+using Constants = StEditor.Application.Constants;
 using StEditor.Application.BoundaryObjects;
 using StEditor.Application.Domain.DebugMode;
 

@@ -14,17 +14,11 @@ using StEditor.Application.Messages;
 using EditorModule.MessageSystem;
 using System;
 using FunctionalProgramming;
-using LanguageServerProxy.Contract;
 using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Domain.ProgramCode;
 using AgentModel.Messages;
-using AgentModel.UtilityMethods;
-using StEditor.Application.UtilityMethods;
 using EditorModule.Messages.CommandResults;
-using AgentModel.Channels;
-using EditorModule.Messages.Contract;
-using EditorModule.Messages.Changes;
 
 namespace StEditor.Application.ApplicationLayer;
 

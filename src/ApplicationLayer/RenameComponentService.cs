@@ -1,6 +1,5 @@
 using System.IO;
 using AgentModel;
-using AgentModel.Application;
 using AgentModel.Contract;
 using EditorModule.Messages.CommandResults;
 using EditorModule.Messages.Events;

@@ -15,14 +15,10 @@ using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Domain.ProgramCode;
 using AgentModel;
-using AgentModel.Channels;
 using AgentModel.Messages;
 using EditorModule.MessageSystem;
 using StEditor.Application.Messages;
-using StEditor.Application.UtilityMethods;
-using EditorModule.Messages.Changes;
 using EditorModule.Messages.CommandResults;
-using EditorModule.Messages.Contract;
 using StEditor.Application.Domain.DebugMode;
 
 namespace StEditor.Application.ApplicationLayer;

@@ -14,8 +14,6 @@ using EditorModule.MessageSystem;
 using FunctionalProgramming;
 using UniformResourceName;
 using AgentModel.Implementations.Saga;
-using AgentModel.Implementations.MessageHandling;
-using AgentModel.Implementations.Messaging;
 using StEditor.Application.Domain;
 using StEditor.Application.Domain.Events;
 using StEditor.Application.Domain.Function;

@@ -13,13 +13,6 @@ using FunctionalProgramming;
 using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Domain.ProgramCode;
-using StEditor.Application.UseCase.ComponentCore;
-using StEditor.Application.UseCase.SyncComponentName;
-using StEditor.Modules.LadderEditor.Messages.PresenterManager;
-using StEditor.Modules.LadderEditor.Messages.Services;
-using StEditor.Modules.LadderEditor.Messages.UpdateDiagnostic;
-using StEditor.Modules.LadderEditor.UseCase.SharedActor;
-using UseCaseLayer.LadderEditorComponent;
 
 namespace StEditor.Application.ApplicationLayer
 {

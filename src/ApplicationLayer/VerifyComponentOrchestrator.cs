@@ -17,7 +17,7 @@ using UniformResourceName;
 using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Domain.ProgramCode;
-using static StEditor.Application.ApplicationLayer.Constants;
+using static StEditor.Application.Constants;
 using StEditor.Application.Messages;
 
 namespace StEditor.Application.ApplicationLayer;

@@ -3,7 +3,6 @@
  * and a character, plus severity and message. Unsigned fields keep positions from being negative,
  * but nothing checks that the end follows the start.
  */
-using StEditor.Application.Domain.DiagnosticSystem.DiagnosticMetaInformation;
 
 namespace StEditor.Application.BoundaryObjects
 {

@@ -13,6 +13,14 @@ namespace StEditor.Application.Messages
     public class RequestDiagnostics : Command<FList<DiagnosticData>>
     {
         public string FileName { get; }
+        public Func<Task> OnNoDiagnostics { get; }
+
+        public RequestDiagnostics(string fileName, Func<FList<DiagnosticData>, Task> onDiagnostics, Func<Task> onNoDiagnostics)
+            : base(onDiagnostics)
+        {
+            FileName = fileName;
+            OnNoDiagnostics = onNoDiagnostics;
+        }
     }
 
     public sealed class RequestDiagnosticResult

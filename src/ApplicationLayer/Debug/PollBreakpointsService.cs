@@ -6,6 +6,7 @@
  */
 using System.Linq;
 using System.Collections.Immutable;
+using AgentModel;
 using AgentModel.Contract;
 using EditorModule.MessageSystem;
 using FunctionalProgramming;

@@ -5,7 +5,7 @@
 using AgentModel.Messages;
 using EditorModule.MessageSystem;
 
-namespace StEditor.Application.Domain.Component;
+namespace StEditor.Application.ApplicationLayer;
 
 public readonly struct VerifyComponentContext
 {

@@ -15,7 +15,6 @@ using StEditor.Application.Domain.ProgramCode.Commands;
 using AgentModel;
 using Language = StEditor.Application.Properties.Resources;
 using static FunctionalProgramming.Prelude;
-using StEditor.Application.IdentifierPrefixe;
 
 
 namespace StEditor.Application.Domain.ProgramCode

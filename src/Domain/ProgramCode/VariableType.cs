@@ -11,7 +11,6 @@ using FunctionalProgramming;
 using AgentModel;
 using static FunctionalProgramming.Unit;
 using System.Globalization;
-using StEditor.Application.Exceptions;
 using Language = StEditor.Application.Properties.Resources;
 
 namespace StEditor.Application.Domain.ProgramCode

@@ -4,7 +4,6 @@
  * to null.
  */
 using AgentModel;
-using EditorModule;
 using StEditor.Application.Domain.ProgramCode;
 
 namespace StEditor.Application.Messages.ProgramCodeRepository

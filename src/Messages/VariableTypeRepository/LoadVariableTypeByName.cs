@@ -3,7 +3,6 @@
  * check.
  */
 using System.Collections.Immutable;
-using StEditor.Application.Domain.ProgramVariables;
 
 namespace StEditor.Application.Messages.VariableTypeRepository;
 

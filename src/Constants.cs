@@ -9,6 +9,10 @@ namespace StEditor.Application
     {
         public const string SourceCodeExtension = "st";
 
+        /// <summary>
+        /// Plugin names are tied to component types: no prefix for programs, "fc." for functions and
+        /// "fb." for function blocks.
+        /// </summary>
         public static string ProgramPluginName => "programm_editor.plugin";
         public static string FunctionPluginName => "fc.programm_editor.plugin";
         public static string FunctionBlockPluginName => "fb.programm_editor.plugin";
@@ -21,6 +25,9 @@ namespace StEditor.Application
 
         public const string PouCatalogName = "POU";
 
+        /// <summary>
+        /// Upper bound on file name length, in characters, for component files.
+        /// </summary>
         public const int MaxFileNameLength = 260;
     }
 }

@@ -8,6 +8,9 @@ using Ninject.Planning.Bindings;
 
 namespace StEditor.Application
 {
+    /// <summary>
+    /// Ограничения привязки для определенных агентов
+    /// </summary>
     public class InjectAgentAttribute : ConstraintAttribute
     {
         private InjectingAgentType _agentType;
@@ -17,6 +20,10 @@ namespace StEditor.Application
             _agentType = agentType;
         }
 
+        /// <summary>
+        /// A binding matches only if its metadata holds this attribute's full type name as key with the
+        /// same agent type; bindings without that key never match.
+        /// </summary>
         public override bool Matches(IBindingMetadata metadata)
         {
             // Bindings without that key are rejected here, before the typed Get below reads the

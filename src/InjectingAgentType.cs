@@ -3,6 +3,10 @@
  */
 namespace StEditor.Application;
 
+/// <summary>
+/// Selects which agent an InjectAgent attribute supplies when a constructor takes several
+/// parameters of the same agent type.
+/// </summary>
 public enum InjectingAgentType
 {
     VariableTypeRepository,

@@ -14,5 +14,5 @@ public interface IParseSourceCodeService
     /// <summary>
     /// returnType is optional and defaults to null.
     /// </summary>
-    string Format(string componentType, string instanceName, string content, string returnType = null);
+    string Format(string componentType, string instanceName, string content, string? returnType = null);
 }

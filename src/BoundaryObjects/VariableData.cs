@@ -7,6 +7,9 @@ using StEditor.Application.Domain.ProgramCode;
 
 namespace StEditor.Application.BoundaryObjects
 {
+    /// <summary>
+    /// Variable in display form: scope, property and default value are all strings.
+    /// </summary>
     public sealed class VariableData
     {
         public Guid UniqueId { get; }

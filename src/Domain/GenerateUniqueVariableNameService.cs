@@ -20,6 +20,8 @@ internal sealed class GenerateUniqueVariableNameService : IGenerateUniqueVariabl
     {
         // Matching ignores case and covers the whole name. A bare template, or a digit run too
         // large for int, counts as 0, and 0 never blocks a candidate.
+        // The template is put into the pattern unescaped, so any regex characters in it act as
+        // regex syntax.
         int[] existNumbers = existVariableNames
             .SelectMany(n => Regex.Matches(n, $@"^{templateName}(\d*)$", RegexOptions.Compiled | RegexOptions.IgnoreCase))
             .Select(item => int.TryParse(item.Groups[1].Value, out int posNumber) ? posNumber : 0)

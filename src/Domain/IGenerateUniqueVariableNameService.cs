@@ -3,6 +3,10 @@
  */
 namespace StEditor.Application.Domain;
 
+/// <summary>
+/// Produces a name derived from templateName that does not clash with any of
+/// existVariableNames.
+/// </summary>
 internal interface IGenerateUniqueVariableNameService
 {
     string GenerateByTemplateName(string templateName, IEnumerable<string> existVariableNames);

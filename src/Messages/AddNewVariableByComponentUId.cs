@@ -12,6 +12,9 @@ namespace StEditor.Application.Messages
         internal Guid ComponentUId { get; }
         internal IAgent Presenter { get; }
 
+        /// <summary>
+        /// The sender agent is kept as Presenter, so the reply can be routed back to it.
+        /// </summary>
         public AddNewVariableByComponentUId(Guid componentUId, IAgent sender)
         {
             ComponentUId = componentUId;

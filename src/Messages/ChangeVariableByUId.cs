@@ -14,6 +14,9 @@ namespace StEditor.Application.Messages
     {
         internal Guid VariableUId { get; }
         internal Guid ComponentUId { get; }
+        /// <summary>
+        /// Position of the variable in the component's variable list.
+        /// </summary>
         internal int OrdinalNumber { get; }
         internal string VariableName { get; }
         internal string VariableScope { get; }
@@ -21,6 +24,10 @@ namespace StEditor.Application.Messages
         internal string DefaultValue { get; }
         internal string VariableProperty { get; }
         internal string Comment { get; }
+        /// <summary>
+        /// Uids of variables that currently show errors, taken as a snapshot when the message is
+        /// created.
+        /// </summary>
         internal IReadOnlyCollection<Guid> VariableWithErrorUIds { get; }
         internal IAgent Presenter { get; }
 

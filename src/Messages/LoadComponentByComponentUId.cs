@@ -5,10 +5,17 @@ using System;
 
 namespace StEditor.Application.Messages
 {
+    /// <summary>
+    /// Команда на загрузку детальной информации о программе или функции или ФБ по UId
+    /// </summary>
     public sealed class LoadComponentByComponentUId
     {
         public Guid ComponentUId { get; }
 
+        /// <summary>
+        /// Only this assembly can create the message, yet it is public so handlers elsewhere can read
+        /// it.
+        /// </summary>
         internal LoadComponentByComponentUId(Guid componentUId)
         {
             ComponentUId = componentUId;

@@ -7,6 +7,9 @@ using StEditor.Application.ApplicationLayer;
 
 namespace StEditor.Application.Messages
 {
+    /// <summary>
+    /// Message that replaces the shown variable errors with the given list.
+    /// </summary>
     public sealed class UpdateErrors
     {
         public IImmutableList<VariableError> Errors { get; }

@@ -3,6 +3,9 @@
  */
 namespace StEditor.Application.Messages;
 
+/// <summary>
+/// Message that carries the whole new source code text to show.
+/// </summary>
 public sealed class UpdateSourceCode
 {
     public string NewSourceCode { get; }

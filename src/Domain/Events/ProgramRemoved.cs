@@ -6,6 +6,9 @@ using AgentModel;
 
 namespace StEditor.Application.Domain.Events;
 
+/// <summary>
+/// Raised when a program is removed; it carries the name because the program is gone.
+/// </summary>
 internal sealed class ProgramRemoved : DomainEvent
 {
 

@@ -6,6 +6,9 @@ using AgentModel;
 
 namespace StEditor.Application.Domain.Events;
 
+/// <summary>
+/// Raised when a variable is added, naming the program that owns it.
+/// </summary>
 public class VariableAdded : DomainEvent
 {
     public Guid VariableUId { get; }

@@ -8,6 +8,9 @@ namespace StEditor.Application.Domain.Events;
 /// </summary>
 public class VariableChanged : DomainEvent
 {
+    /// <summary>
+    /// Same fields as VariableAdded, so listeners can treat a change like a new entry.
+    /// </summary>
     public Guid VariableUId { get; }
     public string Name { get; }
     public string TypeName { get; }

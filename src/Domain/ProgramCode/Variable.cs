@@ -108,20 +108,21 @@ namespace StEditor.Application.Domain.ProgramCode
         {
             // State 1
             if (_property.Value == VariablePropertyEnum.Constant &&
-                _scope.Value is VariableScopeEnum.VarInput or VariableScopeEnum.VarOutput or VariableScopeEnum.VarStat)
+                _scope.Value is VariableScopeEnum.VarInput or VariableScopeEnum.VarOutput or VariableScopeEnum.VarInOut)
                 return [new VariableScopePropertyCombinationError(
                    Language.InvalidVariableScopeForConstantProperty, UniqueId,
                     Name, _scope, _property)];
 
             // State 2
             if (_scope.Value == VariableScopeEnum.VarTemp &&
-                _property.Value is VariablePropertyEnum.Constant or VariablePropertyEnum.Persistent)
+                _property.Value is VariablePropertyEnum.Persistent or VariablePropertyEnum.Retain)
                 return [new VariableScopePropertyCombinationError(
                     Language.InvalidVariablePropertyForScope, UniqueId,
                     Name, _scope, _property)];
 
-            // Only the first matching rule is reported. Constant on VarTemp matches only the
-            // second rule, because the first rule lists only VarInput, VarOutput and VarStat.
+            // Only the first matching rule is reported. Constant on VarTemp or VarStat matches
+            // neither rule, because the first rule lists only VarInput, VarOutput and VarInOut and
+            // the second only Persistent and Retain.
             // Unparsed scopes or properties have null values and match neither rule, so they are
             // reported only by their own checks.
             return [];

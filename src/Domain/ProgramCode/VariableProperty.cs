@@ -7,6 +7,10 @@ using AgentModel;
 
 namespace StEditor.Application.Domain.ProgramCode
 {
+    /// <summary>
+    /// Keeps the raw input beside the parsed value so that an unrecognised text can still be shown in
+    /// an error.
+    /// </summary>
     public sealed class VariableProperty : ValueObject<VariableProperty>
     {
         internal VariablePropertyEnum? Value { get; }
@@ -33,6 +37,8 @@ namespace StEditor.Application.Domain.ProgramCode
             {
                 return VariablePropertyEnum.None;
             }
+            // Matching ignores case, and only these exact spellings are accepted. Any other text
+            // produces null, which CheckPropertyForValidity reports.
             return inputValue.ToLowerInvariant() switch
             {
 

@@ -4,6 +4,9 @@
  */
 namespace StEditor.Application.Domain.ProgramCode;
 
+/// <summary>
+/// None must stay first, because it is the default value of the enum.
+/// </summary>
 public enum VariablePropertyEnum
 {
     None, 

@@ -7,6 +7,10 @@ using AgentModel;
 
 namespace StEditor.Application.Domain.ProgramCode
 {
+    /// <summary>
+    /// Keeps the raw input beside the parsed value so that an unrecognised scope can be reported with
+    /// the original text.
+    /// </summary>
     public sealed class VariableScope : ValueObject<VariableScope>
     {
         internal VariableScopeEnum? Value { get; }
@@ -27,6 +31,8 @@ namespace StEditor.Application.Domain.ProgramCode
 
         private static VariableScopeEnum? ToEnumValue(string inputValue)
         {
+            // A null input throws NullReferenceException here. Unlike VariableProperty, there is no
+            // default for empty input: an empty string produces null.
             return inputValue.ToLowerInvariant() switch
             {
                 "var" => VariableScopeEnum.Var,

@@ -8,6 +8,10 @@ using AgentModel;
 
 namespace StEditor.Application.Domain.ProgramCode
 {
+    /// <summary>
+    /// Immutable copy of a variable. Scope and Property take part in equality through their own raw
+    /// text and parsed value.
+    /// </summary>
     public sealed class VariableSnapshot : ValueObject<VariableSnapshot>
     {
         public Guid UniqueId { get; }
@@ -46,6 +50,7 @@ namespace StEditor.Application.Domain.ProgramCode
             yield return Name;
             yield return Scope;
             yield return TypeName;
+            // DefaultValue is compared through the equality of its own runtime type.
             yield return DefaultValue;
             yield return Property;
             yield return Comment;

@@ -15,6 +15,10 @@ using Language = StEditor.Application.Properties.Resources;
 
 namespace StEditor.Application.Domain.ProgramCode
 {
+    /// <summary>
+    /// Data type with a range and a default value. Both constructors reject a type whose limits or
+    /// default cannot be converted to the type, or whose default falls outside the range.
+    /// </summary>
     internal sealed class VariableType : AggregateRoot<string>
     {
         internal string Name { get; }
@@ -26,6 +30,8 @@ namespace StEditor.Application.Domain.ProgramCode
         /// <summary>
         /// Field initializers run before the constructor body, so this format is already set when
         /// the invariant checks in the constructors use it.
+        /// CurrencyDecimalSeparator is the separator for currency formats. Plain number parsing in
+        /// Convert.ChangeType uses NumberDecimalSeparator, which keeps its invariant value.
         /// </summary>
         private readonly NumberFormatInfo _numberFormatInfo = new()
         {
@@ -134,6 +140,8 @@ namespace StEditor.Application.Domain.ProgramCode
                      *  18 > 17 --> 18 is larger	--> 18.CompareTo(17) -->  1
                      *  18 > 20 -->	18 is smaller	--> 18.CompareTo(20) --> -1
                      */
+                    // Range check using the limits' CompareTo. The converted value must therefore have
+                    // the same runtime type as the limits; otherwise CompareTo may throw.
                     if ((minValue.CompareTo(convertedValue) > 0) || (maxValue.CompareTo(convertedValue) < 0))
                     {
                         // The bounds are inclusive: minValue.CompareTo(x) > 0 means x is below the

@@ -5,6 +5,10 @@
  */
 namespace StEditor.Application.Domain.ProgramCode
 {
+/// <summary>
+/// Plain data carrier used to rebuild a VariableType. It has no equality of its own, and the
+/// rebuild checks the same invariants as the constructor.
+/// </summary>
 internal sealed class VariableTypeSnapshot
 {
     internal string Name { get; }

@@ -9,6 +9,10 @@ using StEditor.Application.Domain.FunctionBlock;
 
 namespace StEditor.Application.Messages.FunctionBlockRepository;
 
+/// <summary>
+/// Request to run an async update on the function block found by its component id, with an optional
+/// event handler.
+/// </summary>
 internal sealed class UpdateFunctionBlockByComponentUId
 {
     internal Guid ComponentUId { get; }

@@ -8,6 +8,10 @@ using StEditor.Application.Domain.Function;
 
 namespace StEditor.Application.Messages.FunctionRepository;
 
+/// <summary>
+/// Request to run an async update on the function found by its component id, with an optional event
+/// handler.
+/// </summary>
 internal sealed class UpdateFunctionByComponentUId
 {
     internal Guid ComponentUId { get; }

@@ -3,6 +3,9 @@
  */
 namespace StEditor.Application.Messages.OnlineVariablesMessage
 {
+    /// <summary>
+    /// Request to apply the prepared online value of the given variable.
+    /// </summary>
     public sealed class ApplyVariablePreparedValue
     {
         public Guid VariableUId { get; }

@@ -3,6 +3,9 @@
  */
 namespace StEditor.Application.Messages.OnlineVariablesMessage
 {
+    /// <summary>
+    /// Request to discard the prepared online value of the given variable.
+    /// </summary>
     public sealed class ResetVariablePreparedValue
     {
         public Guid VariableUId { get; }

@@ -7,6 +7,9 @@ using EditorModule.Messages.OnlineMode;
 
 namespace StEditor.Application.Messages.OnlineVariablesMessage;
 
+/// <summary>
+/// Carries the latest snapshot of online variable values.
+/// </summary>
 public sealed class UpdateOnlineVariables
 {
     public ImmutableArray<OnlineVariable> Variables { get; }

@@ -3,6 +3,9 @@
  */
 namespace StEditor.Application.Messages.PresenterManager;
 
+/// <summary>
+/// Query for the presenter registered for the given component id.
+/// </summary>
 public class GetPresenterByComponentUId
 {
     public Guid ComponentUId { get; }

@@ -6,6 +6,10 @@ using AgentModel.Contract;
 
 namespace StEditor.Application.Messages.PresenterManager;
 
+/// <summary>
+/// Reports a new presenter and its variable presenter, so both can be registered under the
+/// component id.
+/// </summary>
 public sealed class PresenterCreated
 {
     internal Guid ComponentUId { get; }

@@ -3,6 +3,9 @@
  */
 namespace StEditor.Application.Messages.PresenterManager;
 
+/// <summary>
+/// Request to drop the presenter registered for the given component id.
+/// </summary>
 public class RemovePresenterByComponentUId
 {
     public Guid ComponentUId { get; }

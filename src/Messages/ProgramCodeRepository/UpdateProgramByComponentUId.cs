@@ -8,6 +8,10 @@ using StEditor.Application.Domain.ProgramCode;
 
 namespace StEditor.Application.Messages.ProgramCodeRepository
 {
+    /// <summary>
+    /// Request to run an async update on the program found by its component id, with an optional
+    /// handler for the domain events it raises.
+    /// </summary>
     internal class UpdateProgramByComponentUId
     {
         internal Guid ComponentUId { get; }

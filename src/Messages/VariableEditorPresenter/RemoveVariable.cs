@@ -7,6 +7,10 @@ using StEditor.Application.ApplicationLayer;
 
 namespace StEditor.Application.Messages.VariableEditorPresenter;
 
+/// <summary>
+/// Message to remove one variable from the view, together with the error list that applies after
+/// the removal.
+/// </summary>
 public sealed class RemoveVariable
 {
     public Guid VariableUId { get; }

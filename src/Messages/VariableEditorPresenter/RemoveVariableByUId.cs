@@ -6,6 +6,9 @@ using AgentModel.Contract;
 
 namespace StEditor.Application.Messages.VariableEditorPresenter;
 
+/// <summary>
+/// Request to remove a variable from the component, naming the presenter that asked for it.
+/// </summary>
 public class RemoveVariableByUId
 {
     public RemoveVariableByUId(Guid variableUId, Guid componentUId, IAgent presenter)

@@ -6,6 +6,9 @@ using AgentModel;
 
 namespace StEditor.Application.Domain.ProgramCode.Commands;
 
+/// <summary>
+/// Command that adds the given variable to the aggregate that handles it.
+/// </summary>
 internal class AddVariable : AggregateCommand
 {
     internal Variable AddingVariable { get; }

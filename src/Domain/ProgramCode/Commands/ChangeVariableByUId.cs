@@ -7,6 +7,9 @@ using AgentModel;
 
 namespace StEditor.Application.Domain.ProgramCode.Commands;
 
+/// <summary>
+/// Command that replaces every editable field of the variable with this id in one step.
+/// </summary>
 internal sealed class ChangeVariableByUId : AggregateCommand
 {
     internal Guid VariableUId { get; }

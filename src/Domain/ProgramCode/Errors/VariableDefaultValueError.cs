@@ -4,6 +4,9 @@
  */
 namespace StEditor.Application.Domain.ProgramCode.Errors;
 
+/// <summary>
+/// Error for a variable whose default value was rejected; the rejected value is kept as given.
+/// </summary>
 internal sealed class VariableDefaultValueError(string message, Guid variableUId, string variableName, object invalidValue)
     : VariableError(message, variableUId, variableName)
 {

@@ -4,6 +4,10 @@
  */
 namespace StEditor.Application.Domain.ProgramCode.Errors;
 
+/// <summary>
+/// Base for errors tied to one variable. Two such errors compare equal only when their variable
+/// ids match too.
+/// </summary>
 internal abstract class VariableError : ProgramCodeError
 {
     /// <inheritdoc />

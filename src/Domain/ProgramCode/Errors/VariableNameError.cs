@@ -3,5 +3,8 @@
  */
 namespace StEditor.Application.Domain.ProgramCode.Errors;
 
+/// <summary>
+/// Error for a variable whose name was rejected; it adds nothing to the base.
+/// </summary>
 internal sealed class VariableNameError(string message, Guid variableUId, string variableName)
     : VariableError(message, variableUId, variableName);

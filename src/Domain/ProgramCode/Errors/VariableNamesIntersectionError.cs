@@ -6,6 +6,10 @@ using System.Collections.Immutable;
 
 namespace StEditor.Application.Domain.ProgramCode.Errors;
 
+/// <summary>
+/// Error for one name shared by several variables. Equality covers every intersected id, in
+/// order, so the same ids in another order differ.
+/// </summary>
 internal sealed class VariableNamesIntersectionError : ProgramCodeError
 {
     /// <inheritdoc />
@@ -13,6 +17,7 @@ internal sealed class VariableNamesIntersectionError : ProgramCodeError
     {
         // The UIds are compared in array order, so the same UIds listed in a different order make
         // a different error. VariableName is not compared at all.
+        // OfType boxes each Guid so the ids can join the object sequence.
         return base.GetEqualityAttributes().Concat(this.IntersectedVariableUIds.OfType<object>());
     }
 

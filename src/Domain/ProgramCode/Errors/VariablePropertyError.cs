@@ -4,6 +4,9 @@
  */
 namespace StEditor.Application.Domain.ProgramCode.Errors;
 
+/// <summary>
+/// Error for a variable property that was rejected, holding the property that failed.
+/// </summary>
 internal sealed class VariablePropertyError(string message, Guid variableUId, string variableName, VariableProperty invalidProperty) : VariableError(message, variableUId, variableName)
 {
     internal VariableProperty InvalidProperty { get; } = invalidProperty;

@@ -4,6 +4,10 @@
  */
 namespace StEditor.Application.Domain.ProgramCode.Errors;
 
+/// <summary>
+/// Error for a scope and property that are each allowed alone but not together; both values are
+/// kept.
+/// </summary>
 internal sealed class VariableScopePropertyCombinationError
     : VariableError
 {

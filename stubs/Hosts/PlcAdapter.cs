@@ -1,0 +1,52 @@
+// Stand-in for the PLC (IOnlineVariableAdapter): reads the running programs' variables into a channel.
+using System.Collections.Immutable;
+using System.Threading.Channels;
+using EditorModule.Messages.OnlineMode;
+using StEditor.Application.ApplicationLayer;
+
+namespace StEditor.Hosts;
+
+/// <summary>
+/// StartReadVariables starts a read loop and returns at once (the caller's saga goes on). Every
+/// delayMs the loop writes one OnlineVariable for each component in ComponentUIds (the programs
+/// running on the PLC, set by the host) until the token is cancelled; then it completes the channel.
+/// </summary>
+public sealed class PlcAdapter : IOnlineVariableAdapter
+{
+    private int _reads;
+
+    public ImmutableArray<Guid> ComponentUIds { get; set; } = [];
+
+    /// <summary>How many read cycles have run.</summary>
+    public int Reads => Volatile.Read(ref _reads);
+
+    public Task StartReadVariables(Channel<OnlineVariable> channelVariables, int delayMs = 100,
+        CancellationToken cancellationToken = default)
+    {
+        _ = Read(channelVariables, delayMs, cancellationToken);
+        return Task.CompletedTask;
+    }
+
+    private async Task Read(Channel<OnlineVariable> channel, int delayMs, CancellationToken cancellationToken)
+    {
+        try
+        {
+            while (!cancellationToken.IsCancellationRequested)
+            {
+                foreach (var componentUId in ComponentUIds)
+                {
+                    await channel.Writer.WriteAsync(new OnlineVariable { ComponentUId = componentUId }, cancellationToken);
+                }
+                Interlocked.Increment(ref _reads);
+                await Task.Delay(delayMs, cancellationToken);
+            }
+        }
+        catch (OperationCanceledException)
+        {
+        }
+        finally
+        {
+            channel.Writer.TryComplete();
+        }
+    }
+}

@@ -44,5 +44,15 @@ public sealed class StEditorApplicationModule : NinjectModule
         Bind<IInitializeStEditorService>().To<InitializeStEditorService>().InSingletonScope();
         Bind<IAddNewComponentService>().To<AddNewComponentService>().InSingletonScope();
         Bind<IAddNewVariableService>().To<AddNewVariableService>().InSingletonScope();
+
+        // Components (J3-J7).
+
+        // Names (J8-J10, J12).
+
+        // Variables and state (J11, J14-J16).
+
+        // Online mode (J17-J22).
+
+        // Debugging (J23-J30).
     }
 }

@@ -45,7 +45,7 @@ namespace StEditor.Application.Domain.ProgramCode
                 "none" => VariablePropertyEnum.None,
                 "constant" => VariablePropertyEnum.Constant,
                 "retain" => VariablePropertyEnum.Retain,
-                "persistant" => VariablePropertyEnum.Persistent,
+                "persistent" => VariablePropertyEnum.Persistent,
                 _ => null,
             };
         }

@@ -8,6 +8,10 @@ using EditorModule.Messages.CommandResults;
 
 namespace StEditor.Application.ApplicationLayer;
 
+/// <summary>
+/// Each method creates a component under projectPath using the id supplied by the caller, and
+/// reports the outcome through the header's return channel.
+/// </summary>
 public interface IAddNewComponentService
 {
     Task CreateNewProgram(string programName, Guid programComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header);

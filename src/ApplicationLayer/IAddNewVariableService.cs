@@ -6,5 +6,8 @@ using StEditor.Application.Messages;
 namespace StEditor.Application.ApplicationLayer;
 public interface IAddNewVariableService
 {
+    /// <summary>
+    /// Adds a variable to the component that the command identifies.
+    /// </summary>
     Task Handle(AddNewVariableByComponentUId c);
 }

@@ -6,6 +6,9 @@ using StEditor.Application.BoundaryObjects;
 
 namespace StEditor.Application.ApplicationLayer;
 
+/// <summary>
+/// Function parsing also returns a return value, which the other component kinds do not carry.
+/// </summary>
 public interface IParseSourceCodeService
 {
     ComponentDataWithReturnValue ParseFunction(string sourceCode);
@@ -13,6 +16,7 @@ public interface IParseSourceCodeService
     ComponentData ParseProgram(string sourceCode);
     /// <summary>
     /// returnType is optional and defaults to null.
+    /// returnType is only meaningful for component types that have one, such as functions.
     /// </summary>
     string Format(string componentType, string instanceName, string content, string? returnType = null);
 }

@@ -54,5 +54,14 @@ public sealed class StEditorApplicationModule : NinjectModule
         // Online mode (J17-J22).
 
         // Debugging (J23-J30).
+        Bind<IAddNewBreakpointServiceFactory>().To<AddNewBreakpointServiceFactory>().InSingletonScope();
+        Bind<IRemoveBreakpointServiceFactory>().To<RemoveBreakpointServiceFactory>().InSingletonScope();
+        Bind<ApplicationLayer.Debug.UpdateBreakpointCollectionOrchestrator.IUpdateBreakpointCollectionServiceFactory>()
+            .To<ApplicationLayer.Debug.UpdateBreakpointCollectionOrchestrator.UpdateBreakpointCollectionServiceFactory>().InSingletonScope();
+        Bind<IUpdateComponentBreakpointsService>().To<UpdateComponentBreakpointsService>().InSingletonScope();
+        Bind<IPollBreakpointsService>().To<PollBreakpointsService>().InSingletonScope();
+        Bind<IUpdateDebuggerLocationServiceFactory>().To<UpdateDebuggerLocationServiceFactory>().InSingletonScope();
+        Bind<IShowDebuggerLocationOrchestratorFactory>().To<ShowDebuggerLocationOrchestratorFactory>().InSingletonScope();
+        Bind<IRemoveDebuggerLocationServiceFactory>().To<RemoveDebuggerLocationServiceFactory>().InSingletonScope();
     }
 }

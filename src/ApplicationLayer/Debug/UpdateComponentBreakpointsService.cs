@@ -11,6 +11,7 @@ using EditorModule.Messages.Events.OnlineMode;
 
 using FunctionalProgramming;
 
+using StEditor.Application.BoundaryObjects;
 using StEditor.Application.Domain.DebugMode;
 using StEditor.Application.Domain.DebugMode.Commands;
 using StEditor.Application.Messages.DebugModeRepository;
@@ -33,4 +34,17 @@ internal sealed class UpdateComponentBreakpointsService : IUpdateComponentBreakp
     _errorHandler = errorHandler;
     _eventHandler = eventHandler;
   }
+
+  /// <summary>
+  /// Replaces all stored breakpoints of the component with the given ones, each wrapped for online
+  /// or offline mode, and then announces the change. A failure, such as a Blocked state that the
+  /// translation refuses, goes to the error handler and leaves the stored breakpoints as they were.
+  /// </summary>
+  public Task UpdateBy(Guid componentUId, FList<BreakpointData> breakpoints, bool isOnlineModeEnabled) =>
+    _debugModeRepository.Send(new UpdateDebugMode(
+      debugMode => debugMode.AsTask()
+        .Then(debug => debug.Execute(new UpdateBreakpointCollectionByComponentUId(
+          componentUId, breakpoints.Select(breakpoint => Translator.From(breakpoint, isOnlineModeEnabled))))),
+      () => _eventHandler.Send(new BreakpointsStateChangedEvent()),
+      ex => _errorHandler.Send(ex)));
 }

@@ -71,7 +71,7 @@ internal sealed partial class UpdateDebuggerLocationService : Orchestrator
     return _presenterManager
       .Ask<IAgent>(new GetPresenterByComponentUId(_componentUId))
       .AsOption()
-      .Tap(presenter => presenter.Send(new StEditorPresenter.Messages.UpdateDocumentRangeMarker(_range)))
+      .Tap(presenter => presenter.Send(new Messages.StEditorPresenter.UpdateDocumentRangeMarker(_range)))
       .Then(ContinueSaga);
   }
 

@@ -24,6 +24,8 @@ using EditorModule.Messages.Events.OnlineMode;
 using System.Collections.Immutable;
 using UniformResourceName;
 using static FunctionalProgramming.Prelude;
+using PresenterManager = StEditor.Application.Messages.PresenterManager;
+using StEditorPresenter = StEditor.Application.Messages.StEditorPresenter;
 
 namespace StEditor.Application.ApplicationLayer.Debug.UpdateBreakpointCollectionOrchestrator;
 

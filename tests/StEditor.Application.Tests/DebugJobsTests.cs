@@ -1,7 +1,5 @@
 using System.Collections.Immutable;
 using AgentModel;
-using AgentModel.Contract;
-using AgentModel.Implementations.Saga;
 using AgentModel.Messages;
 using EditorModule.Messages;
 using EditorModule.Messages.CommandResults.OnlineMode;

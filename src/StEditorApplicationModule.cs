@@ -52,6 +52,12 @@ public sealed class StEditorApplicationModule : NinjectModule
         // Variables and state (J11, J14-J16).
 
         // Online mode (J17-J22).
+        Bind<IEnableOnlineModeOrchestratorFactory>().To<EnableOnlineModeOrchestratorFactory>().InSingletonScope();
+        Bind<IDisableOnlineModeServiceFactory>().To<DisableOnlineModeServiceFactory>().InSingletonScope();
+        Bind<IUpdateOnlineVariableService>().To<UpdateOnlineVariableService>().InSingletonScope();
+        Bind<IChangeOnlineVariableService>().To<ChangeOnlineVariableService>().InSingletonScope();
+        Bind<IVerifyOnlineVariableService>().To<VerifyOnlineVariableService>().InSingletonScope();
+        Bind<IRemoveOnlineVariablesServiceFactory>().To<RemoveOnlineVariablesServiceFactory>().InSingletonScope();
 
         // Debugging (J23-J30).
     }

@@ -15,10 +15,10 @@ using FunctionalProgramming;
 using Ninject;
 using StEditor.Application.Domain.DebugMode;
 using StEditor.Application.Domain.DebugMode.Commands;
-using StEditor.Application.Messages;
 using StEditor.Application.Messages.DebugModeRepository;
 using StEditor.Application.Messages.PresenterManager;
 using StEditor.Application.Messages.StEditorPresenter;
+using UpdatePossibleBreakpointLocations = StEditor.Application.Domain.DebugMode.Commands.UpdatePossibleBreakpointLocations;
 
 namespace StEditor.Application.ApplicationLayer;
 

@@ -175,10 +175,11 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
     /// the first and last, so "a\nb\nc\nd" becomes ["a", "b"+NL, "c"+NL, "d"]. Only the first entry
     /// for each component is read. The text comes from the open presenter when there is one.
     /// Otherwise the serializer reads the same directory and file name without its extension. A
-    /// file name without a directory throws, and a missing text throws InvalidOperationException.
+    /// file name without a directory throws, and a missing text throws InvalidOperationException;
+    /// either failure compensates, which stops the variable reader.
     /// </summary>
     private Task ReadSourceCode()
-        => Some<Func<string, string[]>>(
+        => TryCatch(() => Some<Func<string, string[]>>(
                 sourceCode => Some(sourceCode.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None))
                     .Map(lines => lines.Select((line, index) => index < lines.Length - 1 && index > 0 ? line + Environment.NewLine : line).ToArray())
                     .Unwrap())
@@ -196,7 +197,8 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
                     .Then(sourceCodeOption => sourceCodeOption.ThrowIfNone<InvalidOperationException>()
                         .Tap(sourceCode => _sourcesCode[tuple.ComponentUId] = sourceCode)
                         .Tap(sourceCode => _sourceCodeLines[tuple.ComponentUId] = codeSplitter(sourceCode)))))
-            .Then(ContinueSaga);
+            .Then(ContinueSaga))
+        .MatchError(HandleFailureOnCompensationHandlers);
 
     /// <summary>
     /// Possible locations are built first, and From needs the lines that ReadSourceCode stored.
@@ -360,8 +362,8 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
     }
 
     /// <summary>
-    /// Only the pivot step uses this handler, so its failure rolls back through CompensateSaga
-    /// instead of failing forward.
+    /// ReadSourceCode and the pivot step use this handler, so their failure rolls back through
+    /// CompensateSaga instead of failing forward.
     /// </summary>
     private Task HandleFailureOnCompensationHandlers(Exception ex)
         => (_failedReason = ex)

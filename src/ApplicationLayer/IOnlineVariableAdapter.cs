@@ -8,5 +8,9 @@ using System.Threading.Channels;
 namespace StEditor.Application.ApplicationLayer;
 public interface IOnlineVariableAdapter
 {
+    /// <summary>
+    /// Writes variables that are read on a loop into the channel, pausing for delayMs between reads
+    /// (100 ms unless stated).
+    /// </summary>
     Task StartReadVariables(Channel<OnlineVariable> channelVariables, int delayMs = 100, CancellationToken cancellationToken = default);
 }

@@ -26,6 +26,8 @@ internal sealed class UpdateOnlineVariableService : IUpdateOnlineVariableService
     /// Splits the batch by component and sends one message to each presenter. For example, three
     /// variables from components A, A and B produce two sends: two variables to A and one to B. A
     /// component with no presenter adds an already completed task, so it never blocks Task.WhenAll.
+    /// An empty array is filtered out first, so no presenter lookups are made and no messages are
+    /// sent for it.
     /// </summary>
     public Task UpdateOnlineVariables(ImmutableArray<OnlineVariable> variables)
     {
@@ -36,12 +38,17 @@ internal sealed class UpdateOnlineVariableService : IUpdateOnlineVariableService
                 .GroupBy(v => v.ComponentUId) // Group by ComponentUId
                 .Select(group => GetEditorPresenter(group.Key)
                     .Match(presenter =>
+                        // AsImmutableArray wraps the freshly built array without copying it. This only
+                        // works because nothing else holds a reference to that array.
                         presenter.Send(
                             new Messages.OnlineVariablesMessage.UpdateOnlineVariables(ImmutableCollectionsMarshal.AsImmutableArray(group.ToArray()))),
                         () => Task.CompletedTask))))
             .Unwrap();
     }
 
+    /// <summary>
+    /// If no editor is open for the component, the message is dropped.
+    /// </summary>
     public Task UpdatePreparedValue(Guid variableUId, Guid programComponentUId)
     {
         return GetEditorPresenter(programComponentUId)

@@ -6,7 +6,7 @@
 using AgentModel.Contract;
 using LanguageServerProxy.Messages;
 using LanguageServerProxy.Messages.OnlineMode.Requests;
-using StEditor.Application.Messages;
+using OnlineVariablesMessage = StEditor.Application.Messages.OnlineVariablesMessage;
 using StEditor.Application.Properties;
 
 namespace StEditor.Application.ApplicationLayer;

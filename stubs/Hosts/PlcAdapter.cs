@@ -8,17 +8,22 @@ namespace StEditor.Hosts;
 
 /// <summary>
 /// StartReadVariables starts a read loop and returns at once (the caller's saga goes on). Every
-/// delayMs the loop writes one OnlineVariable for each component in ComponentUIds (the programs
-/// running on the PLC, set by the host) until the token is cancelled; then it completes the channel.
+/// delayMs the loop writes the current value of each variable in Variables (what the programs
+/// running on the PLC hold, set by the host) until the token is cancelled; then it completes the
+/// channel.
 /// </summary>
 public sealed class PlcAdapter : IOnlineVariableAdapter
 {
     private int _reads;
+    private int _stopped;
 
-    public ImmutableArray<Guid> ComponentUIds { get; set; } = [];
+    public ImmutableArray<OnlineVariable> Variables { get; set; } = [];
 
     /// <summary>How many read cycles have run.</summary>
     public int Reads => Volatile.Read(ref _reads);
+
+    /// <summary>How many read loops have ended.</summary>
+    public int Stopped => Volatile.Read(ref _stopped);
 
     public Task StartReadVariables(Channel<OnlineVariable> channelVariables, int delayMs = 100,
         CancellationToken cancellationToken = default)
@@ -33,9 +38,9 @@ public sealed class PlcAdapter : IOnlineVariableAdapter
         {
             while (!cancellationToken.IsCancellationRequested)
             {
-                foreach (var componentUId in ComponentUIds)
+                foreach (var variable in Variables)
                 {
-                    await channel.Writer.WriteAsync(new OnlineVariable { ComponentUId = componentUId }, cancellationToken);
+                    await channel.Writer.WriteAsync(variable, cancellationToken);
                 }
                 Interlocked.Increment(ref _reads);
                 await Task.Delay(delayMs, cancellationToken);
@@ -46,6 +51,7 @@ public sealed class PlcAdapter : IOnlineVariableAdapter
         }
         finally
         {
+            Interlocked.Increment(ref _stopped);
             channel.Writer.TryComplete();
         }
     }

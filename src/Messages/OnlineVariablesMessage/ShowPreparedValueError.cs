@@ -5,6 +5,9 @@
  */
 namespace StEditor.Application.Messages.OnlineVariablesMessage
 {
+    /// <summary>
+    /// Carries the text of an error about a prepared value so it can be shown.
+    /// </summary>
     public sealed class ShowPreparedValueError
     {
         public string ErrorMessage { get; }

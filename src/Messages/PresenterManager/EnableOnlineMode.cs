@@ -3,7 +3,6 @@
  * an ImmutableArray of Guids and returns a Task.
  */
 using System.Collections.Immutable;
-using StEditor.Application.Domain.ProgramCode;
 
 namespace StEditor.Application.Messages.PresenterManager
 {

@@ -7,6 +7,10 @@ namespace EditorModule.Messages.OnlineMode;
 public sealed class OnlineVariable
 {
     public Guid ComponentUId { get; init; }
+
+    public Guid VariableUId { get; init; }
+
+    public string Value { get; init; } = string.Empty;
 }
 
 public sealed class Breakpoint

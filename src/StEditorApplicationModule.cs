@@ -46,6 +46,11 @@ public sealed class StEditorApplicationModule : NinjectModule
         Bind<IAddNewVariableService>().To<AddNewVariableService>().InSingletonScope();
 
         // Components (J3-J7).
+        Bind<IOpenFromFileServiceOrchestratorFactory>().To<OpenFromFileServiceOrchestratorFactory>().InSingletonScope();
+        Bind<IOpenComponentInEditorService>().To<OpenComponentInEditorService>().InSingletonScope();
+        Bind<ISaveComponentService>().To<SaveComponentService>().InSingletonScope();
+        Bind<IBuildComponentService>().To<BuildComponentService>().InSingletonScope();
+        Bind<IRemoveComponentService>().To<RemoveComponentService>().InSingletonScope();
 
         // Names (J8-J10, J12).
 

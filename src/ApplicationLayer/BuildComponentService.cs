@@ -14,6 +14,7 @@ using StEditor.Application.Messages.FunctionRepository;
 using StEditor.Application.Messages.ProgramCodeRepository;
 using BuildedProjectComponent = EditorModule.Messages.BuildedProjectComponent;
 using ProjectComponent = EditorModule.Messages.ProjectComponent;
+using PresenterManager = StEditor.Application.Messages.PresenterManager;
 
 namespace StEditor.Application.ApplicationLayer;
 
@@ -50,7 +51,7 @@ internal class BuildComponentService : IBuildComponentService
         // throws instead of sending an empty result.
         Task<Option<ValueTask>> ReturnBuildedComponentResult(Program program)
         {
-            var buildResult = GetComponentSourceCode(program.ProgramComponentUId, program.FileNameTemplate)
+            var buildResult = GetComponentSourceCode(program.ProgramComponentUId, program.ComponentName.FileName)
                 .IfNone(() => throw new InvalidOperationException())
                 .Map(sourceCode => returnChannel.Send(
                     new BuildComponentResult
@@ -58,8 +59,8 @@ internal class BuildComponentService : IBuildComponentService
                         BuildedComponent = new BuildedProgramComponent
                         {
                             UniqueId = program.ProgramComponentUId,
-                            Name = program.Name,
-                            FileName = Path.ChangeExtension(program.FileNameTemplate, "st"),
+                            Name = program.ComponentName.Value,
+                            FileName = Path.ChangeExtension(program.ComponentName.FileName, "st"),
                             SourceCode = sourceCode
                         }
                     })
@@ -82,7 +83,7 @@ internal class BuildComponentService : IBuildComponentService
     {
         Task<Option<ValueTask>> ReturnBuildedComponentResult(Function function)
         {
-            var buildResult = GetComponentSourceCode(function.FunctionComponentUId, function.FileNameTemplate)
+            var buildResult = GetComponentSourceCode(function.FunctionComponentUId, function.ComponentName.FileName)
                 .IfNone(() => throw new InvalidOperationException())
                 .Map(sourceCode => returnChannel.Send(
                     new BuildComponentResult
@@ -90,8 +91,8 @@ internal class BuildComponentService : IBuildComponentService
                         BuildedComponent = new BuildedPouComponent
                         {
                             UniqueId = function.FunctionComponentUId,
-                            Name = function.Name,
-                            FileName = Path.ChangeExtension(function.FileNameTemplate, "st"),
+                            Name = function.ComponentName.Value,
+                            FileName = Path.ChangeExtension(function.ComponentName.FileName, "st"),
                             SourceCode = sourceCode
                         }
                     })
@@ -106,14 +107,13 @@ internal class BuildComponentService : IBuildComponentService
     }
 
     /// <summary>
-    /// Same flow as building a function, using the function block's component id and file name
-    /// template.
+    /// Same flow as building a function, using the function block's component id and file name.
     /// </summary>
     public Task BuildFunctionBlockBy(Guid componentUId, IMessageChannel<BuildComponentResult> returnChannel)
     {
         Task<Option<ValueTask>> ReturnBuildedComponentResult(FunctionBlock functionBlock)
         {
-            var buildResult = GetComponentSourceCode(functionBlock.FunctionBlockComponentUId, functionBlock.FileNameTemplate)
+            var buildResult = GetComponentSourceCode(functionBlock.FunctionBlockComponentUId, functionBlock.ComponentName.FileName)
                 .IfNone(() => throw new InvalidOperationException())
                 .Map(sourceCode => returnChannel.Send(
                         new BuildComponentResult
@@ -121,8 +121,8 @@ internal class BuildComponentService : IBuildComponentService
                             BuildedComponent = new BuildedPouComponent
                             {
                                 UniqueId = functionBlock.FunctionBlockComponentUId,
-                                Name = functionBlock.Name,
-                                FileName = Path.ChangeExtension(functionBlock.FileNameTemplate, "st"),
+                                Name = functionBlock.ComponentName.Value,
+                                FileName = Path.ChangeExtension(functionBlock.ComponentName.FileName, "st"),
                                 SourceCode = sourceCode
                             }
                         })

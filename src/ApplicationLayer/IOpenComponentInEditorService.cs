@@ -7,6 +7,9 @@ using StEditor.Application.BoundaryObjects;
 
 namespace StEditor.Application.ApplicationLayer;
 
+/// <summary>
+/// Opens the component in an editor. A failure is returned as a Result rather than thrown.
+/// </summary>
 public interface IOpenComponentInEditorService
 {
     Task<Result<OpenedDocumentData>> ShowProgramBy(Guid componentUId);

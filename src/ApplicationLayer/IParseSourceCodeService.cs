@@ -13,6 +13,7 @@ public interface IParseSourceCodeService
     ComponentData ParseProgram(string sourceCode);
     /// <summary>
     /// returnType is optional and defaults to null.
+    /// returnType is only meaningful for component types that have one, such as functions.
     /// </summary>
     string Format(string componentType, string instanceName, string content, string? returnType = null);
 }

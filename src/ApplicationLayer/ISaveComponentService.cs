@@ -7,6 +7,10 @@ using EditorModule.MessageSystem;
 
 namespace StEditor.Application.ApplicationLayer;
 
+/// <summary>
+/// Completion is reported through the header's return channel, not through the task that is
+/// returned.
+/// </summary>
 public interface ISaveComponentService
 {
     Task SaveProgramBy(Guid componentUId, ReturnAddressHeader<SuccessfulResult> header);

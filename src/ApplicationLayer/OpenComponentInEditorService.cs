@@ -29,6 +29,9 @@ using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Domain.ProgramCode;
 using StEditor.Application.Messages;
+using PresenterManager = StEditor.Application.Messages.PresenterManager;
+using StEditorPresenter = StEditor.Application.Messages.StEditorPresenter;
+using DebugModeRepository = StEditor.Application.Messages.DebugModeRepository;
 using StEditor.Application.Properties;
 
 namespace StEditor.Application.ApplicationLayer;
@@ -85,7 +88,9 @@ internal sealed class OpenComponentInEditorService : IOpenComponentInEditorServi
 	}
 
 	/// <summary>
-	/// The program path starts the presenter with empty variable, type-name and error lists. A
+	/// The program path loads all variable types and validates the program's variables first, so
+	/// the presenter starts with the variables, the type names and the validation errors; missing
+	/// types or a validation that cannot run fail the Result. A
 	/// failed presenter creation goes to HandleProgramPresenterCreationError, and the presenter
 	/// lookup follows it. If no presenter is registered for the UId, the null check throws and
 	/// TryCatch reports the failure in the returned Result. A missing component or source file
@@ -98,14 +103,19 @@ internal sealed class OpenComponentInEditorService : IOpenComponentInEditorServi
 				.Then(program => _serializer.Ask<Option<string>>(new ReadSourceCodeFile(program.ComponentName.FileName))
 					.Then(option => option.Unwrap())
 					.Then(sourceCode => (program, sourceCode)))
-				.Then(tuple => (snapshot: tuple.program.CreateSnapshot(), tuple.sourceCode))
+				.Then(tuple => _variableTypeRepository.Ask<VariableType[]>(new LoadAllVariableTypes())
+					.Then(variableTypes => variableTypes ?? throw new InvalidOperationException())
+					.Then(variableTypes => (snapshot: tuple.program.CreateSnapshot(), tuple.sourceCode,
+						variables: ImmutableList.Create(tuple.program.GetAllVariables().Select(VariableData.From).ToArray()),
+						typeNames: ImmutableList.Create(variableTypes.Select(type => type.Name).ToArray()),
+						errors: _validateVariablesService.ValidateBy(tuple.program, variableTypes).Match(Translator.To, ex => throw ex))))
 				.Then(tuple => CreateProgramPresenter(
 						tuple.snapshot,
 						tuple.sourceCode,
 						tuple.snapshot.Name.GetSourceCodeFileName(),
-						ImmutableList.Create<VariableData>(),
-						ImmutableList.Create<string>(),
-						ImmutableList.Create<VariableError>())
+						tuple.variables,
+						tuple.typeNames,
+						tuple.errors)
 					.MatchError(_ => HandleProgramPresenterCreationError(tuple.snapshot), CancellationToken.None)
 					.Then(() => _presenterManager.Ask<IAgent?>(new PresenterManager.GetPresenterByComponentUId(tuple.snapshot.ProgramComponentUId))
 						.Then(presenter => presenter ?? throw new InvalidOperationException())

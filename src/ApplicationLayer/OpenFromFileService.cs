@@ -21,6 +21,9 @@ using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Domain.ProgramCode;
 using StEditor.Application.Messages;
+using ProgramCodeRepository = StEditor.Application.Messages.ProgramCodeRepository;
+using FunctionRepository = StEditor.Application.Messages.FunctionRepository;
+using FunctionBlockRepository = StEditor.Application.Messages.FunctionBlockRepository;
 using UniformResourceName;
 using static FunctionalProgramming.Prelude;
 

@@ -9,12 +9,15 @@
 using AgentModel;
 using AgentModel.Messages;
 using EditorModule.MessageSystem;
+using CommandHeaders = EditorModule.MessageSystem.CommandHeaders;
 using FunctionalProgramming;
 using Ninject;
 using StEditor.Application.Domain;
 using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Messages;
+using PresenterManager = StEditor.Application.Messages.PresenterManager;
+using StEditorPresenter = StEditor.Application.Messages.StEditorPresenter;
 using System;
 using System.Threading.Tasks;
 using static FunctionalProgramming.Prelude;

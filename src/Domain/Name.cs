@@ -42,6 +42,12 @@ namespace StEditor.Application.Domain
         }
 
         /// <summary>
+        /// True for the name of a component (program, function, function block) that has its own
+        /// file; every Name made here is one. An instance's name would be false.
+        /// </summary>
+        public bool IsElementaryComponent => true;
+
+        /// <summary>
         /// Конструктор
         /// </summary>
         public Name(string value, string fileName)

@@ -135,11 +135,10 @@ internal sealed class Serializer : BaseAgent<ISerializerMessage>
         }
     }
 
+    /// <summary>Reads a program's data file; a missing file throws, so Read answers an error.</summary>
     private static VariableSnapshot[] ReadVariables(string fileName) =>
-        File.Exists(DataFileOf(fileName))
-            ? (JsonSerializer.Deserialize<VariableRecord[]>(File.ReadAllText(DataFileOf(fileName))) ?? [])
-                .Select(record => record.ToSnapshot()).ToArray()
-            : [];
+        (JsonSerializer.Deserialize<VariableRecord[]>(File.ReadAllText(DataFileOf(fileName))) ?? [])
+            .Select(record => record.ToSnapshot()).ToArray();
 
     private bool IsSaved(Guid componentUId, object snapshot) =>
         _saved.TryGetValue(componentUId, out var saved) && saved.Equals(snapshot);

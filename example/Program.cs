@@ -37,3 +37,23 @@ while (editor.Received.Count == 0)
     await Task.Delay(10);
 }
 Console.WriteLine($"variable editor got: {editor.Received[0]}");
+
+// J4: show the program; the editor opens on its file. (Save needs an open editor, so it comes after.)
+var shown = await kernel.Get<IOpenComponentInEditorService>().ShowProgramBy(programUId);
+Console.WriteLine(shown.Match(
+    document => $"shown: {document.FileName}\n{document.SourceCode}",
+    error => $"show failed: {error.Message}"));
+
+// J5: save the editor's text and the program's variables.
+var saved = new MessageChannel<SuccessfulResult>();
+await kernel.Get<ISaveComponentService>().SaveProgramBy(programUId, new ReturnAddressHeader<SuccessfulResult>(saved));
+Console.WriteLine($"saved: {await saved.Next()}");
+Console.WriteLine($"  data file: {File.ReadAllText(Path.Combine(pouFolder, "Main.vars.json"))}");
+
+// J6: build the program: its source as the compiler gets it.
+var built = new MessageChannel<BuildComponentResult>();
+await kernel.Get<IBuildComponentService>().BuildProgramBy(programUId, built);
+if (await built.Next() is BuildComponentResult { BuildedComponent: { } component })
+{
+    Console.WriteLine($"built: {component.Name} from {component.FileName}\n{component.SourceCode}");
+}

@@ -9,9 +9,13 @@ using EditorModule.Messages.Events;
 using EditorModule.MessageSystem;
 using EditorModule.MessageSystem.CommandHeaders;
 using StEditor.Application.ApplicationLayer;
+using StEditor.Application.Domain.DebugMode;
+using StEditor.Application.Domain.DebugMode.Commands;
 using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.ProgramCode;
 using StEditor.Application.Messages;
+using StEditor.Application.Messages.DebugModeRepository;
+using StEditor.Application.Messages.StEditorPresenter;
 using StEditor.Hosts;
 using PM = StEditor.Application.Messages.PresenterManager;
 
@@ -100,12 +104,14 @@ public sealed class ComponentJobsTests : IDisposable
     }
 
     [Fact]
-    public async Task ShowProgram_OpensAPresenterWithItsSourceVariablesTypeNamesAndErrors()
+    public async Task ShowProgram_OpensAPresenterWithItsSourceVariablesTypeNamesErrorsAndBreakpoints()
     {
         var uid = Guid.NewGuid();
         var source = "PROGRAM Main\n    a := 1;\nEND_PROGRAM";
         var file = WriteFiles("Main", source, [Variable("a", "BOOL"), Variable("b", "NOPE")]);
         await Open(f => f.CreateForProgram, uid, file);
+        await _editor.Initialize();
+        await StoreBreakpoint(new BreakpointLocation(uid, 1, 0), Path.ChangeExtension(file, null));
 
         var shown = await _editor.Get<IOpenComponentInEditorService>().ShowProgramBy(uid);
 
@@ -118,6 +124,9 @@ public sealed class ComponentJobsTests : IDisposable
         Assert.Contains("DINT", added.TypeNames);
         Assert.Equal("b", Assert.Single(added.Errors).VariableName);
         await Editor.Eventually(() => presenter.IsSaved);
+        await Editor.Eventually(() => presenter.Received.OfType<SetBreakpoints>().Any());
+        var breakpoint = Assert.Single(Assert.Single(presenter.Received.OfType<SetBreakpoints>()).Breakpoints);
+        Assert.Equal((1, 4), (breakpoint.LineNumber, breakpoint.Offset));
     }
 
     [Fact]
@@ -157,7 +166,7 @@ public sealed class ComponentJobsTests : IDisposable
         Assert.Same(SuccessfulResult.Instance, await Editor.Reply(channel));
         Assert.Equal(presenter.Text, File.ReadAllText(Path.Combine(_editor.PouFolder, "Main.st")));
         Assert.Equal("[]", File.ReadAllText(Path.Combine(_editor.PouFolder, "Main.vars.json")));
-        Assert.True(presenter.IsSaved);
+        await Editor.Eventually(() => presenter.IsSaved);
     }
 
     [Theory]
@@ -247,6 +256,21 @@ public sealed class ComponentJobsTests : IDisposable
             new OpenComponentContext(uid, ImmutableList.Create(file), channel, header));
         await orchestrator.Start();
         return (await Editor.Reply(channel), header);
+    }
+
+    /// <summary>Stores a breakpoint in the session's debug mode, as J23 would.</summary>
+    private async Task StoreBreakpoint(BreakpointLocation location, string fileName)
+    {
+        var stored = new TaskCompletionSource();
+        await _editor.Get<IRepositoryAgent<DebugMode>>().Send(new UpdateDebugMode(
+            debugMode =>
+            {
+                debugMode.Execute(new AddNewBreakpoint(new Breakpoint(location, new DisabledDebug(new EnabledBreakpoint()), fileName)));
+                return Task.CompletedTask;
+            },
+            () => Task.FromResult(stored.TrySetResult()),
+            ex => Task.FromResult(stored.TrySetException(ex))));
+        await stored.Task;
     }
 
     private async Task<Presenter> Show(Guid uid) =>

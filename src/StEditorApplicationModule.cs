@@ -50,6 +50,10 @@ public sealed class StEditorApplicationModule : NinjectModule
         // Names (J8-J10, J12).
 
         // Variables and state (J11, J14-J16).
+        Bind<IChangeVariableService>().To<ChangeVariableService>().InSingletonScope();
+        Bind<IRemoveVariableService>().To<RemoveVariableService>().InSingletonScope();
+        Bind<IRollbackComponentOrchestratorFactory>().To<RollbackComponentOrchestratorFactory>().InSingletonScope();
+        Bind<IResetAllService>().To<ResetAllService>().InSingletonScope();
 
         // Online mode (J17-J22).
 

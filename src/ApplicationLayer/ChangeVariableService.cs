@@ -18,6 +18,7 @@ using StEditor.Application.Domain.ProgramCode.Errors;
 using StEditor.Application.Messages;
 using StEditor.Application.Messages.ProgramCodeRepository;
 using StEditor.Application.Messages.VariableTypeRepository;
+using LoadAllVariableTypes = StEditor.Application.Messages.VariableTypeRepository.LoadAllVariableTypes;
 
 namespace StEditor.Application.ApplicationLayer;
 
@@ -124,7 +125,7 @@ internal sealed class ChangeVariableService : IChangeVariableService
             // UIds of every variable the new validation flags, either directly or as part of a
             // name clash. Distinct stops a variable named in several errors from counting twice.
             var variablesInErrors = errors
-                .OfType<VariableError>()
+                .OfType<Domain.ProgramCode.Errors.VariableError>()
                 .Select(error => error.VariableUId)
                 .Concat(errors.OfType<VariableNamesIntersectionError>().SelectMany(error => error.IntersectedVariableUIds))
                 .Distinct()
@@ -153,7 +154,7 @@ internal sealed class ChangeVariableService : IChangeVariableService
         // A variable is valid only if no VariableError names it and no name-clash error includes
         // it.
         bool Valid(Guid variableUId) =>
-            !errors.OfType<VariableError>().Any(error => error.VariableUId == variableUId) &&
+            !errors.OfType<Domain.ProgramCode.Errors.VariableError>().Any(error => error.VariableUId == variableUId) &&
             !errors
                 .OfType<VariableNamesIntersectionError>()
                 .Any(error => error.IntersectedVariableUIds.Contains(variableUId));

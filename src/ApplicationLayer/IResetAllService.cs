@@ -6,6 +6,10 @@ using EditorModule.MessageSystem;
 
 namespace StEditor.Application.ApplicationLayer;
 
+/// <summary>
+/// Clears the repositories. ResetAll covers every repository, and the other two methods each
+/// clear a single one.
+/// </summary>
 public interface IResetAllService
 {
     Task ResetAll(IMessageChannel<SuccessfulResult> returnChannel);

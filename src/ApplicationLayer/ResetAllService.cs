@@ -23,6 +23,8 @@ using StEditor.Application.Domain.DebugMode;
 
 namespace StEditor.Application.ApplicationLayer;
 
+/// Implementation of the outbound services of the Domain layer
+/// This service is responsible for sending messages to the adapter layer.
 internal class ResetAllService(
     IRepositoryAgent<Program> programCodeRepo,
     IAgent<ILanguageServerMessage> lspDispatcher,
@@ -69,6 +71,9 @@ internal class ResetAllService(
             .Some()
             .Tap(trigger => _functionRepository.Send(new ResetRepository(trigger.Signal)));
 
+    /// <summary>
+    /// Uses a single-count trigger, so the reply follows the function block repository's one signal.
+    /// </summary>
     public Task ResetFunctionBlockRepository(IMessageChannel<SuccessfulResult> returnChannel) =>
         Trigger.CreateByCount(1, () => returnChannel.Send(SuccessfulResult.Instance).AsTask())
             .Some()

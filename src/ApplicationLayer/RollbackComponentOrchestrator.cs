@@ -39,6 +39,10 @@ using ComponentNameChangedEvent = EditorModule.Messages.Events.ComponentNameChan
 using VariableAddedEvent = EditorModule.Messages.Events.VariableAddedEvent;
 using VariableChangedEvent = EditorModule.Messages.Events.VariableChangedEvent;
 using VariableRemovedEvent = EditorModule.Messages.Events.VariableRemovedEvent;
+using NameMismatchWithFileNameDetected = StEditor.Application.Domain.Events.NameMismatchWithFileNameDetected;
+using LoadAllVariableTypes = StEditor.Application.Messages.VariableTypeRepository.LoadAllVariableTypes;
+using Variable = StEditor.Application.Domain.ProgramCode.Variable;
+using ChangeVariableByUId = StEditor.Application.Domain.ProgramCode.Commands.ChangeVariableByUId;
 
 namespace StEditor.Application.ApplicationLayer;
 
@@ -724,7 +728,7 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
     /// </summary>
     private static bool IsVariableInvalid(Guid variableUId, IReadOnlyCollection<ProgramCodeError> errors)
     {
-        return errors.OfType<VariableError>().Any(error => error.VariableUId == variableUId) ||
+        return errors.OfType<Domain.ProgramCode.Errors.VariableError>().Any(error => error.VariableUId == variableUId) ||
                errors.OfType<VariableNamesIntersectionError>()
                    .Any(error => error.IntersectedVariableUIds.Contains(variableUId));
     }
@@ -756,15 +760,16 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
 
     /// <summary>
     /// If the success result was not yet sent, the caller gets a SystemErrorResult with the stored
-    /// exception. Otherwise the error goes only to the error handler, with
-    /// InvalidOperationException used when none was stored. The header is completed in both cases.
+    /// exception. Otherwise the error goes only to the error handler. In both cases
+    /// InvalidOperationException is used when none was stored (the load steps and the language
+    /// server steps store none). The header is completed in both cases.
     /// </summary>
     protected override Task OnSagaFailed()
     {
         return Some()
             .Where(_ => !_rollbackWasCommitted)
             .Map(_ => ((IErrorMessageChannel)_context.ReturnChannel)
-                .Send(new SystemErrorResult(_exception.Unwrap())).AsTask())
+                .Send(new SystemErrorResult(_exception.GetOrElse(() => new InvalidOperationException()))).AsTask())
             .GetOrElse(() => _errorHandler.Send(_exception.GetOrElse(() => new InvalidOperationException())))
             .Then(() => _context.Header.Complete());
     }

@@ -700,17 +700,13 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
     }
 
     /// <summary>
-    /// Applies adds, then removes, then changes. The lists hold disjoint ids, so no variable
-    /// receives two commands.
+    /// Applies removes, then changes, then adds: adding checks the name against the others, so a
+    /// saved name that a removed or changed variable took is free again first. The lists hold
+    /// disjoint ids, so no variable receives two commands.
     /// </summary>
     private void ApplyVariablesRollbackPlan(Program program)
     {
         _variablesRollbackPlan
-            .Tap(plan =>
-            {
-                // Each snapshot is wrapped in a new Variable so it keeps its original UniqueId.
-                plan.ToAdd.ForEach(variable => program.Execute(new AddVariable(new Variable(variable))));
-            })
             .Tap(plan => { plan.ToRemove.ForEach(variableId => program.Execute(new RemoveVariable(variableId))); })
             .Tap(plan =>
             {
@@ -719,6 +715,11 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
                 plan.ToChange.ForEach(variable => program.Execute(new ChangeVariableByUId(variable.UniqueId,
                     variable.Name, variable.TypeName, variable.Comment, variable.Scope, variable.Property,
                     variable.DefaultValue)));
+            })
+            .Tap(plan =>
+            {
+                // Each snapshot is wrapped in a new Variable so it keeps its original UniqueId.
+                plan.ToAdd.ForEach(variable => program.Execute(new AddVariable(new Variable(variable))));
             });
     }
 

@@ -144,9 +144,9 @@ public sealed class VariableJobsTests : IDisposable
         var program = await Program(uid);
         var snapshot = program.CreateSnapshot();
         await _editor.Get<IEventStore>().Send(new AppendSnapshotToStream(program.UniqueId.ToString(), snapshot));
-        await Change(uid, changed, "Speed", "VAR", "INT", "", [], NewPresenter(uid));
         await _editor.Get<IRemoveVariableService>().Handle(new RemoveVariableByUId(removed, uid, NewPresenter(uid)));
-        var added = await AddVariable(uid);
+        var added = await AddVariable(uid); // takes the removed one's name
+        await Change(uid, changed, "Speed", "VAR", "INT", "", [], NewPresenter(uid));
         await Rename<Program>(uid, new UpdateProgramByComponentUId(uid, p => Execute(p, new Rename(p.ComponentName.WithName("Pump")))));
         var events = _editor.Events.Events.Count;
 

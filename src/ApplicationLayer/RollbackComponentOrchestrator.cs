@@ -39,6 +39,10 @@ using ComponentNameChangedEvent = EditorModule.Messages.Events.ComponentNameChan
 using VariableAddedEvent = EditorModule.Messages.Events.VariableAddedEvent;
 using VariableChangedEvent = EditorModule.Messages.Events.VariableChangedEvent;
 using VariableRemovedEvent = EditorModule.Messages.Events.VariableRemovedEvent;
+using NameMismatchWithFileNameDetected = StEditor.Application.Domain.Events.NameMismatchWithFileNameDetected;
+using LoadAllVariableTypes = StEditor.Application.Messages.VariableTypeRepository.LoadAllVariableTypes;
+using Variable = StEditor.Application.Domain.ProgramCode.Variable;
+using ChangeVariableByUId = StEditor.Application.Domain.ProgramCode.Commands.ChangeVariableByUId;
 
 namespace StEditor.Application.ApplicationLayer;
 
@@ -696,17 +700,13 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
     }
 
     /// <summary>
-    /// Applies adds, then removes, then changes. The lists hold disjoint ids, so no variable
-    /// receives two commands.
+    /// Applies removes, then changes, then adds: adding checks the name against the others, so a
+    /// saved name that a removed or changed variable took is free again first. The lists hold
+    /// disjoint ids, so no variable receives two commands.
     /// </summary>
     private void ApplyVariablesRollbackPlan(Program program)
     {
         _variablesRollbackPlan
-            .Tap(plan =>
-            {
-                // Each snapshot is wrapped in a new Variable so it keeps its original UniqueId.
-                plan.ToAdd.ForEach(variable => program.Execute(new AddVariable(new Variable(variable))));
-            })
             .Tap(plan => { plan.ToRemove.ForEach(variableId => program.Execute(new RemoveVariable(variableId))); })
             .Tap(plan =>
             {
@@ -715,6 +715,11 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
                 plan.ToChange.ForEach(variable => program.Execute(new ChangeVariableByUId(variable.UniqueId,
                     variable.Name, variable.TypeName, variable.Comment, variable.Scope, variable.Property,
                     variable.DefaultValue)));
+            })
+            .Tap(plan =>
+            {
+                // Each snapshot is wrapped in a new Variable so it keeps its original UniqueId.
+                plan.ToAdd.ForEach(variable => program.Execute(new AddVariable(new Variable(variable))));
             });
     }
 
@@ -724,7 +729,7 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
     /// </summary>
     private static bool IsVariableInvalid(Guid variableUId, IReadOnlyCollection<ProgramCodeError> errors)
     {
-        return errors.OfType<VariableError>().Any(error => error.VariableUId == variableUId) ||
+        return errors.OfType<Domain.ProgramCode.Errors.VariableError>().Any(error => error.VariableUId == variableUId) ||
                errors.OfType<VariableNamesIntersectionError>()
                    .Any(error => error.IntersectedVariableUIds.Contains(variableUId));
     }
@@ -756,15 +761,16 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
 
     /// <summary>
     /// If the success result was not yet sent, the caller gets a SystemErrorResult with the stored
-    /// exception. Otherwise the error goes only to the error handler, with
-    /// InvalidOperationException used when none was stored. The header is completed in both cases.
+    /// exception. Otherwise the error goes only to the error handler. In both cases
+    /// InvalidOperationException is used when none was stored (the load steps and the language
+    /// server steps store none). The header is completed in both cases.
     /// </summary>
     protected override Task OnSagaFailed()
     {
         return Some()
             .Where(_ => !_rollbackWasCommitted)
             .Map(_ => ((IErrorMessageChannel)_context.ReturnChannel)
-                .Send(new SystemErrorResult(_exception.Unwrap())).AsTask())
+                .Send(new SystemErrorResult(_exception.GetOrElse(() => new InvalidOperationException()))).AsTask())
             .GetOrElse(() => _errorHandler.Send(_exception.GetOrElse(() => new InvalidOperationException())))
             .Then(() => _context.Header.Complete());
     }

@@ -48,6 +48,10 @@ public sealed class StEditorApplicationModule : NinjectModule
         // Components (J3-J7).
 
         // Names (J8-J10, J12).
+        Bind<IRenameComponentOrchestratorFactory>().To<RenameComponentOrchestratorFactory>().InSingletonScope();
+        Bind<ISyncComponentNameOrchestratorFactory>().To<SyncComponentNameOrchestratorFactory>().InSingletonScope();
+        Bind<IChangeFileNameService>().To<ChangeFileNameService>().InSingletonScope();
+        Bind<IVerifyComponentOrchestratorFactory>().To<VerifyComponentOrchestratorFactory>().InSingletonScope();
 
         // Variables and state (J11, J14-J16).
 

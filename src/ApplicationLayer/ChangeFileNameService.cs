@@ -26,6 +26,7 @@ using StEditor.Application.Messages.FunctionRepository;
 using StEditor.Application.Messages.PresenterManager;
 using StEditor.Application.Messages.ProgramCodeRepository;
 using StEditor.Application.Messages.StEditorPresenter;
+using GetSourceCode = StEditor.Application.Messages.StEditorPresenter.GetSourceCode;
 using static FunctionalProgramming.Prelude;
 // ReSharper disable PossibleMultipleEnumeration
 

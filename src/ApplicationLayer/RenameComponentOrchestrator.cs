@@ -34,6 +34,7 @@ using LanguageServerProxy.Messages;
 using StEditor.Application.Messages.PresenterManager;
 using Name = StEditor.Application.Domain.Name;
 using StEditor.Application.Messages.StEditorPresenter;
+using GetSourceCode = StEditor.Application.Messages.StEditorPresenter.GetSourceCode;
 using EditorModule.Messages.CommandResults;
 using EditorModule.Messages.Events;
 using LanguageServerProxy.Messages.Commands;

@@ -53,6 +53,10 @@ public sealed class StEditorApplicationModule : NinjectModule
         Bind<IRemoveComponentService>().To<RemoveComponentService>().InSingletonScope();
 
         // Names (J8-J10, J12).
+        Bind<IRenameComponentOrchestratorFactory>().To<RenameComponentOrchestratorFactory>().InSingletonScope();
+        Bind<ISyncComponentNameOrchestratorFactory>().To<SyncComponentNameOrchestratorFactory>().InSingletonScope();
+        Bind<IChangeFileNameService>().To<ChangeFileNameService>().InSingletonScope();
+        Bind<IVerifyComponentOrchestratorFactory>().To<VerifyComponentOrchestratorFactory>().InSingletonScope();
 
         // Variables and state (J11, J14-J16).
         Bind<IChangeVariableService>().To<ChangeVariableService>().InSingletonScope();

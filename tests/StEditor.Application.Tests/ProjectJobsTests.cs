@@ -47,8 +47,7 @@ public sealed class ProjectJobsTests : IDisposable
         var file = Path.Combine(_editor.PouFolder, "Main.st");
         Assert.Equal(file, Assert.Single(reply.FileNames));
         Assert.Equal(uid, reply.Component!.UniqueId);
-        await Editor.Eventually(() => File.Exists(file));
-        Assert.StartsWith("PROGRAM Main", File.ReadAllText(file));
+        await Editor.Eventually(() => File.Exists(file) && File.ReadAllText(file).StartsWith("PROGRAM Main"));
         await Editor.Eventually(() => _editor.Events.Events.OfType<ProgramAddedEvent>().Any(e => e.ComponentUId == uid));
         Assert.NotNull(await _editor.Get<IRepositoryAgent<Program>>().Ask(new LoadComponentByComponentUId(uid)));
     }
@@ -63,8 +62,7 @@ public sealed class ProjectJobsTests : IDisposable
 
         Assert.IsType<CreateComponentResult>(await Editor.Reply(channel));
         var file = Path.Combine(_editor.PouFolder, "Scale.st");
-        await Editor.Eventually(() => File.Exists(file));
-        Assert.StartsWith("FUNCTION Scale : void", File.ReadAllText(file));
+        await Editor.Eventually(() => File.Exists(file) && File.ReadAllText(file).StartsWith("FUNCTION Scale : void"));
     }
 
     [Fact]

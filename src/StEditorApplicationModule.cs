@@ -10,6 +10,7 @@ using Ninject;
 using Ninject.Modules;
 using StEditor.Application.ApplicationLayer;
 using StEditor.Application.ApplicationLayer.Debug;
+using StEditor.Application.ApplicationLayer.Debug.UpdateBreakpointCollectionOrchestrator;
 using StEditor.Application.Domain;
 using StEditor.Application.Domain.DebugMode;
 using StEditor.Application.Domain.Function;
@@ -75,8 +76,7 @@ public sealed class StEditorApplicationModule : NinjectModule
         // Debugging (J23-J30).
         Bind<IAddNewBreakpointServiceFactory>().To<AddNewBreakpointServiceFactory>().InSingletonScope();
         Bind<IRemoveBreakpointServiceFactory>().To<RemoveBreakpointServiceFactory>().InSingletonScope();
-        Bind<ApplicationLayer.Debug.UpdateBreakpointCollectionOrchestrator.IUpdateBreakpointCollectionServiceFactory>()
-            .To<ApplicationLayer.Debug.UpdateBreakpointCollectionOrchestrator.UpdateBreakpointCollectionServiceFactory>().InSingletonScope();
+        Bind<IUpdateBreakpointCollectionServiceFactory>().To<UpdateBreakpointCollectionServiceFactory>().InSingletonScope();
         Bind<IUpdateComponentBreakpointsService>().To<UpdateComponentBreakpointsService>().InSingletonScope();
         Bind<IPollBreakpointsService>().To<PollBreakpointsService>().InSingletonScope();
         Bind<IUpdateDebuggerLocationServiceFactory>().To<UpdateDebuggerLocationServiceFactory>().InSingletonScope();

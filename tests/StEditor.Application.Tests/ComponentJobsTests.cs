@@ -1,7 +1,5 @@
-using System.Collections.Immutable;
 using AgentModel;
 using AgentModel.Implementations;
-using AgentModel.Messages;
 using AgentModel.Messages.EventStore;
 using EditorModule.Messages;
 using EditorModule.Messages.CommandResults;
@@ -9,12 +7,9 @@ using EditorModule.Messages.Events;
 using EditorModule.MessageSystem;
 using EditorModule.MessageSystem.CommandHeaders;
 using StEditor.Application.ApplicationLayer;
-using StEditor.Application.Domain.DebugMode;
-using StEditor.Application.Domain.DebugMode.Commands;
 using StEditor.Application.Domain.Function;
 using StEditor.Application.Domain.ProgramCode;
 using StEditor.Application.Messages;
-using StEditor.Application.Messages.DebugModeRepository;
 using StEditor.Application.Messages.StEditorPresenter;
 using StEditor.Hosts;
 using PM = StEditor.Application.Messages.PresenterManager;
@@ -32,9 +27,9 @@ public sealed class ComponentJobsTests : IDisposable
     public async Task OpenProgramFromFiles_StoresItAppendsItsSnapshotAndAnnouncesIt()
     {
         var uid = Guid.NewGuid();
-        var file = WriteFiles("Main", "PROGRAM Main\n    a := TRUE;\nEND_PROGRAM", [Variable("a", "BOOL")]);
+        var file = _editor.WriteFiles("Main", "PROGRAM Main\n    a := TRUE;\nEND_PROGRAM", [Editor.Variable("a", "BOOL")]);
 
-        var (reply, header) = await Open(f => f.CreateForProgram, uid, file);
+        var (reply, header) = await _editor.Open(f => f.CreateForProgram, uid, file);
 
         var component = Assert.IsType<OpenComponentFromFileResult>(reply).Component!;
         Assert.Equal(("Main", uid), (component.Name, component.UniqueId));
@@ -52,9 +47,9 @@ public sealed class ComponentJobsTests : IDisposable
     public async Task OpenFunctionOrFunctionBlockFromFiles_StoresItWithoutAProgramEvent(string source, string name)
     {
         var uid = Guid.NewGuid();
-        var file = WriteFiles(name, source);
+        var file = _editor.WriteFiles(name, source);
 
-        var (reply, header) = await Open(f => source.StartsWith("FUNCTION_BLOCK") ? f.CreateForFunctionBlock : f.CreateForFunction, uid, file);
+        var (reply, header) = await _editor.Open(f => source.StartsWith("FUNCTION_BLOCK") ? f.CreateForFunctionBlock : f.CreateForFunction, uid, file);
 
         Assert.Equal(name, Assert.IsType<OpenComponentFromFileResult>(reply).Component!.Name);
         await header.Completion.WaitAsync(TimeSpan.FromSeconds(10));
@@ -65,9 +60,9 @@ public sealed class ComponentJobsTests : IDisposable
     public async Task OpenFromFiles_NameOtherThanTheFile_ReportsTheMismatch()
     {
         var uid = Guid.NewGuid();
-        var file = WriteFiles("Pump", "PROGRAM Main\nEND_PROGRAM", []);
+        var file = _editor.WriteFiles("Pump", "PROGRAM Main\nEND_PROGRAM", []);
 
-        await Open(f => f.CreateForProgram, uid, file);
+        await _editor.Open(f => f.CreateForProgram, uid, file);
 
         await Editor.Eventually(() => _editor.Events.Events.OfType<ComponentNameMismatchWithFileNameDetectedEvent>()
             .Any(e => e.ComponentUId == uid && e.ComponentName == "Main" && e.FileName == Path.ChangeExtension(file, null)));
@@ -76,10 +71,10 @@ public sealed class ComponentJobsTests : IDisposable
     [Fact]
     public async Task OpenProgramFromFiles_NameAnotherComponentHolds_RaisesNoProgramAddedEvent()
     {
-        await Open(f => f.CreateForFunction, Guid.NewGuid(), WriteFiles("Main", "FUNCTION Main : INT\nEND_FUNCTION"));
+        await _editor.Open(f => f.CreateForFunction, Guid.NewGuid(), _editor.WriteFiles("Main", "FUNCTION Main : INT\nEND_FUNCTION"));
 
-        var (reply, _) = await Open(f => f.CreateForProgram, Guid.NewGuid(),
-            WriteFiles("Main2", "PROGRAM Main\nEND_PROGRAM", []));
+        var (reply, _) = await _editor.Open(f => f.CreateForProgram, Guid.NewGuid(),
+            _editor.WriteFiles("Main2", "PROGRAM Main\nEND_PROGRAM", []));
 
         Assert.IsType<OpenComponentFromFileResult>(reply);
         Assert.DoesNotContain(_editor.Events.Events, e => e is ProgramAddedEvent);
@@ -93,10 +88,10 @@ public sealed class ComponentJobsTests : IDisposable
         var file = Path.Combine(_editor.PouFolder, "Main.st");
         if (withSource)
         {
-            WriteFiles("Main", "PROGRAM Main\nEND_PROGRAM");
+            _editor.WriteFiles("Main", "PROGRAM Main\nEND_PROGRAM");
         }
 
-        var (reply, header) = await Open(f => f.CreateForProgram, Guid.NewGuid(), file);
+        var (reply, header) = await _editor.Open(f => f.CreateForProgram, Guid.NewGuid(), file);
 
         Assert.IsType<SystemErrorResult>(reply);
         await header.Completion.WaitAsync(TimeSpan.FromSeconds(10));
@@ -108,10 +103,10 @@ public sealed class ComponentJobsTests : IDisposable
     {
         var uid = Guid.NewGuid();
         var source = "PROGRAM Main\n    a := 1;\nEND_PROGRAM";
-        var file = WriteFiles("Main", source, [Variable("a", "BOOL"), Variable("b", "NOPE")]);
-        await Open(f => f.CreateForProgram, uid, file);
+        var file = _editor.WriteFiles("Main", source, [Editor.Variable("a", "BOOL"), Editor.Variable("b", "NOPE")]);
+        await _editor.Open(f => f.CreateForProgram, uid, file);
         await _editor.Initialize();
-        await StoreBreakpoint(new BreakpointLocation(uid, 1, 0), Path.ChangeExtension(file, null));
+        await _editor.AddBreakpoint(uid, 1, Path.ChangeExtension(file, null));
 
         var shown = await _editor.Get<IOpenComponentInEditorService>().ShowProgramBy(uid);
 
@@ -133,8 +128,8 @@ public sealed class ComponentJobsTests : IDisposable
     public async Task ShowFunction_SourceOfAnotherKind_FailsAndReportsTheFunctionUnavailable()
     {
         var uid = Guid.NewGuid();
-        var file = WriteFiles("Scale", "FUNCTION Scale : INT\nEND_FUNCTION");
-        await Open(f => f.CreateForFunction, uid, file);
+        var file = _editor.WriteFiles("Scale", "FUNCTION Scale : INT\nEND_FUNCTION");
+        await _editor.Open(f => f.CreateForFunction, uid, file);
         File.WriteAllText(file, "PROGRAM Scale\nEND_PROGRAM");
 
         var shown = await _editor.Get<IOpenComponentInEditorService>().ShowFunctionBy(uid);
@@ -157,7 +152,7 @@ public sealed class ComponentJobsTests : IDisposable
     {
         var uid = Guid.NewGuid();
         await _editor.CreateProgram("Main", uid);
-        var presenter = await Show(uid);
+        var presenter = await _editor.Show(uid);
         presenter.Text = "PROGRAM Main\n    x := 2;\nEND_PROGRAM";
         var channel = new MessageChannel<SuccessfulResult>();
 
@@ -181,7 +176,7 @@ public sealed class ComponentJobsTests : IDisposable
         var expected = File.ReadAllText(file);
         if (editorOpen)
         {
-            (await Show(uid)).Text = expected = "PROGRAM Main\n    unsaved := 1;\nEND_PROGRAM";
+            (await _editor.Show(uid)).Text = expected = "PROGRAM Main\n    unsaved := 1;\nEND_PROGRAM";
         }
         var channel = new MessageChannel<BuildComponentResult>();
 
@@ -219,7 +214,7 @@ public sealed class ComponentJobsTests : IDisposable
     public async Task RemoveFunction_AnswersWithoutAProgramEvent()
     {
         var uid = Guid.NewGuid();
-        await Open(f => f.CreateForFunction, uid, WriteFiles("Scale", "FUNCTION Scale : INT\nEND_FUNCTION"));
+        await _editor.Open(f => f.CreateForFunction, uid, _editor.WriteFiles("Scale", "FUNCTION Scale : INT\nEND_FUNCTION"));
         var channel = new MessageChannel<SuccessfulResult>();
 
         await _editor.Get<IRemoveComponentService>().RemoveFunctionBy(uid, channel);
@@ -228,51 +223,4 @@ public sealed class ComponentJobsTests : IDisposable
         Assert.Null(await _editor.Get<IRepositoryAgent<Function>>().Ask(new LoadComponentByComponentUId(uid)));
         Assert.DoesNotContain(_editor.Events.Events, e => e is ProgramRemovedEvent);
     }
-
-    /// <summary>Writes POU/name.st and, when variables are given, its data file; answers the .st path.</summary>
-    private string WriteFiles(string name, string source, string[]? variables = null)
-    {
-        Directory.CreateDirectory(_editor.PouFolder);
-        var file = Path.Combine(_editor.PouFolder, name + ".st");
-        File.WriteAllText(file, source);
-        if (variables is not null)
-        {
-            File.WriteAllText(Path.ChangeExtension(file, "vars.json"), "[" + string.Join(",", variables) + "]");
-        }
-        return file;
-    }
-
-    private static string Variable(string name, string type) =>
-        $$"""{"UniqueId":"{{Guid.NewGuid()}}","Name":"{{name}}","Scope":"VAR","TypeName":"{{type}}","Property":"","Comment":"","DefaultValue":null}""";
-
-    /// <summary>J3 through the factory: starts the saga and answers its reply and header.</summary>
-    private async Task<(object Reply, CompletionHeader Header)> Open(
-        Func<IOpenFromFileServiceOrchestratorFactory, Func<OpenComponentContext, AgentModel.Implementations.Saga.IOrchestrator>> create,
-        Guid uid, string file)
-    {
-        var channel = new MessageChannel<SuccessfulResult>();
-        var header = new CompletionHeader();
-        var orchestrator = create(_editor.Get<IOpenFromFileServiceOrchestratorFactory>())(
-            new OpenComponentContext(uid, ImmutableList.Create(file), channel, header));
-        await orchestrator.Start();
-        return (await Editor.Reply(channel), header);
-    }
-
-    /// <summary>Stores a breakpoint in the session's debug mode, as J23 would.</summary>
-    private async Task StoreBreakpoint(BreakpointLocation location, string fileName)
-    {
-        var stored = new TaskCompletionSource();
-        await _editor.Get<IRepositoryAgent<DebugMode>>().Send(new UpdateDebugMode(
-            debugMode =>
-            {
-                debugMode.Execute(new AddNewBreakpoint(new Breakpoint(location, new DisabledDebug(new EnabledBreakpoint()), fileName)));
-                return Task.CompletedTask;
-            },
-            () => Task.FromResult(stored.TrySetResult()),
-            ex => Task.FromResult(stored.TrySetException(ex))));
-        await stored.Task;
-    }
-
-    private async Task<Presenter> Show(Guid uid) =>
-        Assert.IsType<Presenter>((await _editor.Get<IOpenComponentInEditorService>().ShowProgramBy(uid)).Match(d => d.Presenter, ex => throw ex));
 }

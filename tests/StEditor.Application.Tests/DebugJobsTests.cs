@@ -1,4 +1,3 @@
-using System.Collections.Immutable;
 using AgentModel;
 using AgentModel.Messages;
 using EditorModule.Messages;
@@ -6,7 +5,6 @@ using EditorModule.Messages.CommandResults.OnlineMode;
 using EditorModule.Messages.Events.OnlineMode;
 using EditorModule.MessageSystem;
 using FunctionalProgramming;
-using StEditor.Application.ApplicationLayer;
 using StEditor.Application.ApplicationLayer.Debug;
 using StEditor.Application.ApplicationLayer.Debug.UpdateBreakpointCollectionOrchestrator;
 using StEditor.Application.BoundaryObjects;
@@ -431,8 +429,15 @@ public sealed class DebugJobsTests : IDisposable
     private Task Seed(params Breakpoint[] breakpoints) =>
         Change(debugMode => debugMode.Execute(new UpdateBreakpoints(FList.CreateRange(breakpoints))));
 
-    private Task SetLocation(Guid componentUId, int line) =>
-        Change(debugMode => debugMode.Execute(new UpdateDebuggerLocation(componentUId, line)));
+    /// <summary>J28: the debugger stops on the line; returns once the saga has completed.</summary>
+    private async Task SetLocation(Guid componentUId, uint line)
+    {
+        var header = new CompletionHeader();
+        var range = new DocumentRange { Start = new DocumentPosition { Line = line }, End = new DocumentPosition { Line = line } };
+        await _editor.Get<IUpdateDebuggerLocationServiceFactory>()
+            .Create(new MessageChannel<UpdateDebuggerLocationResult>(), componentUId, range, header).Start();
+        await header.Completion.WaitAsync(TimeSpan.FromSeconds(10));
+    }
 
     private async Task Change(Action<DebugMode> change)
     {
@@ -448,14 +453,11 @@ public sealed class DebugJobsTests : IDisposable
         await done.Task.WaitAsync(TimeSpan.FromSeconds(10));
     }
 
-    /// <summary>Opens an editor for the component, as the show job would, and answers its presenter.</summary>
+    /// <summary>Creates the program (J2) and shows it in an editor (J4); answers its presenter.</summary>
     private async Task<Presenter> OpenEditor(Guid componentUId)
     {
-        await _editor.Presenters.Send(new PM.AddNewProgramPresenter(
-            componentUId, new ComponentData("PROGRAM", "Main", ""), ImmutableList<VariableData>.Empty,
-            ImmutableList<string>.Empty, ImmutableList<VariableError>.Empty, "Main", "Main.st", "Main",
-            Error.AsEmpty(), _ => Task.CompletedTask));
-        return (await _editor.Presenters.Ask<Presenter>(new PM.GetPresenterByComponentUId(componentUId)))!;
+        await _editor.CreateProgram("Main", componentUId);
+        return await _editor.Show(componentUId);
     }
 
     private static async Task<object> Run<T>(Func<MessageChannel<T>, Task> job)

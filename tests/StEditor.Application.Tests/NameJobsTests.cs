@@ -1,6 +1,5 @@
 using System.Collections.Immutable;
 using AgentModel;
-using AgentModel.Contract;
 using AgentModel.Messages;
 using EditorModule.Messages.CommandResults;
 using EditorModule.Messages.Events;
@@ -8,19 +7,12 @@ using EditorModule.MessageSystem;
 using EditorModule.MessageSystem.CommandHeaders;
 using FunctionalProgramming;
 using StEditor.Application.ApplicationLayer;
-using StEditor.Application.BoundaryObjects;
 using StEditor.Application.Domain;
 using StEditor.Application.Domain.DebugMode;
-using StEditor.Application.Domain.DebugMode.Commands;
-using StEditor.Application.Domain.Function;
-using StEditor.Application.Domain.FunctionBlock;
 using StEditor.Application.Domain.ProgramCode;
 using StEditor.Application.Messages;
 using StEditor.Application.Messages.DebugModeRepository;
 using StEditor.Hosts;
-using AddNewProgramPresenter = StEditor.Application.Messages.PresenterManager.AddNewProgramPresenter;
-using CreateFunction = StEditor.Application.Messages.FunctionRepository.CreateFunction;
-using CreateProgram = StEditor.Application.Messages.ProgramCodeRepository.CreateProgram;
 
 namespace StEditor.Application.Tests;
 
@@ -40,8 +32,8 @@ public sealed class NameJobsTests : IDisposable
         await _editor.Initialize();
         var uid = Guid.NewGuid();
         await _editor.CreateProgram("Main", uid);
-        await AddBreakpoint(uid, Pou("Main", ".st"));
-        var presenter = await OpenEditor(uid, "Main");
+        var presenter = await _editor.Show(uid);
+        await _editor.AddBreakpoint(uid, 1, Pou("Main", ".st"));
         presenter.Text = "PROGRAM Main\nx := 1;\nEND_PROGRAM";
 
         var reply = Assert.IsType<RenameComponentResult>(await Rename("program", uid, "Pump"));
@@ -133,7 +125,7 @@ public sealed class NameJobsTests : IDisposable
     public async Task SyncName_TakesTheFileStemAsTheNameAndRetitlesTheEditor()
     {
         var uid = await Store("Other", "Main");
-        var presenter = await OpenEditor(uid, "Main");
+        var presenter = await _editor.Show(uid);
 
         Assert.IsType<SuccessfulResult>(await SyncName(uid, "Main"));
 
@@ -155,7 +147,7 @@ public sealed class NameJobsTests : IDisposable
     public async Task ChangeFileName_RenamesTheFileAfterTheNameAndTellsTheEditorAndLanguageServer()
     {
         var uid = await Store("Pump", "Main");
-        var presenter = await OpenEditor(uid, "Main");
+        var presenter = await _editor.Show(uid);
         var channel = new MessageChannel<ChangeFileNameByComponentResult>();
 
         await _editor.Get<IChangeFileNameService>().ChangeProgramFileNameByName(uid, channel);
@@ -186,7 +178,8 @@ public sealed class NameJobsTests : IDisposable
         var program = Guid.NewGuid();
         var function = Guid.NewGuid();
         await _editor.CreateProgram("Main", program);
-        await StoreFunction("MAIN", function);
+        await (await _editor.Open(f => f.CreateForFunction, function, _editor.WriteFiles("MAIN", "FUNCTION MAIN : INT\nEND_FUNCTION")))
+            .Header.Completion.WaitAsync(Wait);
 
         var (reply, _) = await Verify(program);
 
@@ -246,50 +239,12 @@ public sealed class NameJobsTests : IDisposable
         return uid;
     }
 
-    /// <summary>A program named <paramref name="name"/> kept in the file of another stem, as opening such a file leaves it.</summary>
+    /// <summary>J3 on a program named <paramref name="name"/> kept in the file of another stem.</summary>
     private async Task<Guid> Store(string name, string fileStem)
     {
         var uid = Guid.NewGuid();
-        Directory.CreateDirectory(_editor.PouFolder);
-        File.WriteAllText(Pou(fileStem, ".st"), $"PROGRAM {name}\nEND_PROGRAM");
-        var stored = new TaskCompletionSource();
-        await _editor.Get<IRepositoryAgent<Program>>().Send(new CreateProgram(
-            Domain.ProgramCode.Program.Create(Guid.NewGuid(), new Name(name, Pou(fileStem)), uid),
-            _ => Task.Run(stored.SetResult)));
-        await stored.Task.WaitAsync(Wait);
+        await _editor.OpenProgram(uid, _editor.WriteFiles(fileStem, $"PROGRAM {name}\nEND_PROGRAM", []));
         return uid;
-    }
-
-    private async Task StoreFunction(string name, Guid uid)
-    {
-        var stored = new TaskCompletionSource();
-        await _editor.Get<IRepositoryAgent<Function>>().Send(new CreateFunction(
-            Function.Create(Guid.NewGuid(), new Name(name, Pou(name)), uid), _ => Task.Run(stored.SetResult)));
-        await stored.Task.WaitAsync(Wait);
-    }
-
-    private async Task AddBreakpoint(Guid uid, string file)
-    {
-        var added = new TaskCompletionSource();
-        await _editor.Get<IRepositoryAgent<DebugMode>>().Send(new UpdateDebugMode(
-            debugMode => Task.Run(() => debugMode.Execute(new AddNewBreakpoint(
-                new Breakpoint(new BreakpointLocation(uid, 1, 0), new DisabledDebug(new EnabledBreakpoint()), file)))),
-            () => Task.Run(added.SetResult),
-            ex => Task.Run(() => added.SetException(ex))));
-        await added.Task.WaitAsync(Wait);
-    }
-
-    /// <summary>Opens the program's editor the way the show job does: an AddNewProgramPresenter to the presenter manager.</summary>
-    private async Task<Presenter> OpenEditor(Guid uid, string fileStem)
-    {
-        var file = Pou(fileStem, ".st");
-        await Editor.Eventually(() => File.Exists(file));
-        var content = _editor.Get<IParseSourceCodeService>().ParseProgram(File.ReadAllText(file));
-        var added = new TaskCompletionSource<PresenterAdded>();
-        await _editor.Presenters.Send(new AddNewProgramPresenter(uid, content, ImmutableList<VariableData>.Empty,
-            ImmutableList<string>.Empty, ImmutableList<VariableError>.Empty, fileStem, file, content.InstanceName,
-            Error.AsEmpty(), presenterAdded => Task.Run(() => added.SetResult(presenterAdded))));
-        return (Presenter)(await added.Task.WaitAsync(Wait)).Presenter;
     }
 
     /// <summary>Runs the rename saga for the kind; answers its reply once the saga has completed.</summary>

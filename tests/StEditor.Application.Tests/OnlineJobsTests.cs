@@ -46,10 +46,8 @@ public sealed class OnlineJobsTests : IDisposable
     {
         await _editor.Initialize();
         var uid = Guid.NewGuid();
-        await _editor.CreateProgram("Main", uid);
         var presenter = await OpenProgram(uid);
-        await ChangeDebugMode(new AddNewBreakpoint(
-            new Breakpoint(new BreakpointLocation(uid, 1, 0), new DisabledDebug(new EnabledBreakpoint()), MainFile)));
+        await _editor.AddBreakpoint(uid, 1, MainFile);
         var plc = _editor.Get<PlcAdapter>();
         plc.Variables = [new OnlineVariable { ComponentUId = uid, VariableUId = Guid.NewGuid(), Value = "42" }];
         var channel = new MessageChannel<EnableOnlineModeResult>();
@@ -237,13 +235,11 @@ public sealed class OnlineJobsTests : IDisposable
         Assert.IsType<InvalidOperationException>(Assert.IsType<SystemErrorResult>(await Editor.Reply(channel)).Exception);
     }
 
-    /// <summary>Opens an editor for a program "Main" whose body is Body, as the IDE's show job would.</summary>
+    /// <summary>Opens the program "Main" whose body is Body from its files (J3) and shows it in an editor (J4).</summary>
     private async Task<Presenter> OpenProgram(Guid uid)
     {
-        await _editor.Presenters.Send(new PM.AddNewProgramPresenter(
-            uid, new ComponentData("PROGRAM", "Main", Body), [], [], [], "Main", MainFile, "Main", Error.AsEmpty(),
-            _ => Task.CompletedTask));
-        return (await _editor.Presenters.Ask<Presenter>(new PM.GetPresenterByComponentUId(uid)))!;
+        await _editor.OpenProgram(uid, _editor.WriteFiles("Main", $"PROGRAM Main\n{Body}\nEND_PROGRAM", []));
+        return await _editor.Show(uid);
     }
 
     private Presenter NewPresenter() => new(Guid.NewGuid(), "", _editor.Errors, _editor.Get<IAgent<LogMessage>>());

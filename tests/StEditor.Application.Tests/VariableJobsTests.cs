@@ -1,8 +1,6 @@
 using AgentModel;
 using AgentModel.Contract;
-using AgentModel.Implementations;
 using AgentModel.Messages;
-using AgentModel.Messages.EventStore;
 using EditorModule.Messages.CommandResults;
 using EditorModule.Messages.Events;
 using EditorModule.MessageSystem;
@@ -137,13 +135,11 @@ public sealed class VariableJobsTests : IDisposable
     [Fact]
     public async Task RollbackProgram_BringsNameAndVariablesBackToTheSnapshot()
     {
-        var uid = Guid.NewGuid();
-        await _editor.CreateProgram("Main", uid);
-        var changed = await AddVariable(uid);
-        var removed = await AddVariable(uid);
+        var (uid, changed, removed) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        await _editor.OpenProgram(uid, _editor.WriteFiles("Main", "PROGRAM Main\nEND_PROGRAM",
+            [Editor.Variable("VAR_1", "BOOL", changed), Editor.Variable("VAR_2", "BOOL", removed)]));
         var program = await Program(uid);
         var snapshot = program.CreateSnapshot();
-        await _editor.Get<IEventStore>().Send(new AppendSnapshotToStream(program.UniqueId.ToString(), snapshot));
         await _editor.Get<IRemoveVariableService>().Handle(new RemoveVariableByUId(removed, uid, NewPresenter(uid)));
         var added = await AddVariable(uid); // takes the removed one's name
         await Change(uid, changed, "Speed", "VAR", "INT", "", [], NewPresenter(uid));
@@ -170,24 +166,12 @@ public sealed class VariableJobsTests : IDisposable
     public async Task RollbackFunctionOrFunctionBlock_BringsTheNameBackAndTellsTheIde(bool functionBlock)
     {
         var uid = Guid.NewGuid();
-        var channel = new MessageChannel<CreateComponentResult>();
-        var creator = _editor.Get<IAddNewComponentService>();
+        var (_, header) = await _editor.Open(f => functionBlock ? f.CreateForFunctionBlock : f.CreateForFunction, uid,
+            _editor.WriteFiles("Scale", functionBlock ? "FUNCTION_BLOCK Scale\nEND_FUNCTION_BLOCK" : "FUNCTION Scale : INT\nEND_FUNCTION"));
+        await header.Completion.WaitAsync(TimeSpan.FromSeconds(10));
         await (functionBlock
-            ? creator.CreateNewFunctionBlock("Scale", uid, _editor.PouFolder, new ReturnAddressHeader<CreateComponentResult>(channel))
-            : creator.CreateNewFunction("Scale", uid, _editor.PouFolder, new ReturnAddressHeader<CreateComponentResult>(channel)));
-        await Editor.Reply(channel);
-        if (functionBlock)
-        {
-            var block = (await _editor.Get<IRepositoryAgent<FunctionBlock>>().Ask(new LoadComponentByComponentUId(uid)))!;
-            await _editor.Get<IEventStore>().Send(new AppendSnapshotToStream(block.UniqueId.ToString(), block.CreateSnapshot()));
-            await Rename<FunctionBlock>(uid, new UpdateFunctionBlockByComponentUId(uid, b => Execute(b, new Rename(b.ComponentName.WithName("Other")))));
-        }
-        else
-        {
-            var function = (await _editor.Get<IRepositoryAgent<Function>>().Ask(new LoadComponentByComponentUId(uid)))!;
-            await _editor.Get<IEventStore>().Send(new AppendSnapshotToStream(function.UniqueId.ToString(), function.CreateSnapshot()));
-            await Rename<Function>(uid, new UpdateFunctionByComponentUId(uid, f => Execute(f, new Rename(f.ComponentName.WithName("Other")))));
-        }
+            ? Rename<FunctionBlock>(uid, new UpdateFunctionBlockByComponentUId(uid, b => Execute(b, new Rename(b.ComponentName.WithName("Other")))))
+            : Rename<Function>(uid, new UpdateFunctionByComponentUId(uid, f => Execute(f, new Rename(f.ComponentName.WithName("Other"))))));
 
         var (reply, _) = await Rollback(f => functionBlock ? f.CreateForFunctionBlock : f.CreateForFunction, uid);
 

@@ -32,34 +32,22 @@ internal sealed class Serializer : BaseAgent<ISerializerMessage>
     {
         _parser = parser;
 
-        RegisterHandler<SerializeProgram>(async command =>
+        RegisterHandler<SerializeProgram>(command =>
         {
             Write(command.FileName, command.SourceCode);
             File.WriteAllText(DataFileOf(command.FileName),
                 JsonSerializer.Serialize(command.ProgramSnapshot.Variables.Select(VariableRecord.From).ToArray()));
-            _saved[command.ProgramSnapshot.ProgramComponentUId] = command.ProgramSnapshot;
-            if (command.OnSerialized is not null)
-            {
-                await command.OnSerialized(command.ProgramSnapshot);
-            }
+            return Written(command.ProgramSnapshot.ProgramComponentUId, command.ProgramSnapshot, command.OnSerialized);
         });
-        RegisterHandler<SerializeFunction>(async command =>
+        RegisterHandler<SerializeFunction>(command =>
         {
             Write(command.FileName, command.SourceCode);
-            _saved[command.FunctionSnapshot.FunctionComponentUId] = command.FunctionSnapshot;
-            if (command.OnSerialized is not null)
-            {
-                await command.OnSerialized(command.FunctionSnapshot);
-            }
+            return Written(command.FunctionSnapshot.FunctionComponentUId, command.FunctionSnapshot, command.OnSerialized);
         });
-        RegisterHandler<SerializeFunctionBlock>(async command =>
+        RegisterHandler<SerializeFunctionBlock>(command =>
         {
             Write(command.FileName, command.SourceCode);
-            _saved[command.FunctionBlockSnapshot.FunctionBlockComponentUId] = command.FunctionBlockSnapshot;
-            if (command.OnSerialized is not null)
-            {
-                await command.OnSerialized(command.FunctionBlockSnapshot);
-            }
+            return Written(command.FunctionBlockSnapshot.FunctionBlockComponentUId, command.FunctionBlockSnapshot, command.OnSerialized);
         });
 
         RegisterHandler<ReadSourceCodeFile, Option<string>>(query =>
@@ -108,6 +96,14 @@ internal sealed class Serializer : BaseAgent<ISerializerMessage>
             Directory.CreateDirectory(directory);
         }
         File.WriteAllText(SourceFileOf(fileName), sourceCode);
+    }
+
+    /// <summary>Remembers the snapshot as last written, then calls back when asked to.</summary>
+    private Task Written<TSnapshot>(Guid componentUId, TSnapshot snapshot, Func<TSnapshot, Task>? onSerialized)
+        where TSnapshot : notnull
+    {
+        _saved[componentUId] = snapshot;
+        return onSerialized?.Invoke(snapshot) ?? Task.CompletedTask;
     }
 
     /// <summary>

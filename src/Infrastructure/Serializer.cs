@@ -1,7 +1,7 @@
 /*
  * Keeps components on disk. A component's FileName is its path without extension: the source goes
  * to "<FileName>.st" and a program's variables to the sibling "<FileName>.vars.json" (a JSON
- * array). The serializer writes, reads, renames and removes these files, rebuilds snapshots from
+ * array). The serializer writes, reads and renames these files, rebuilds snapshots from
  * them, and remembers per component UId the snapshot last written or read, which answers
  * Has...BeenSaved.
  */
@@ -78,10 +78,6 @@ internal sealed class Serializer : BaseAgent<ISerializerMessage>
             Rename(command.OldFileName, command.NewFileName, command.OnSuccess, command.OnFailure));
         RegisterHandler<RenameFunctionBlockFile>(command =>
             Rename(command.OldFileName, command.NewFileName, command.OnSuccess, command.OnFailure));
-
-        RegisterHandler<RemoveProgramFiles>(command => Remove(command.TemplateFileName, command.ProgramCodeUId));
-        RegisterHandler<RemoveFunctionFiles>(command => Remove(command.TemplateFileName, command.FunctionUId));
-        RegisterHandler<RemoveFunctionBlockFiles>(command => Remove(command.TemplateFileName, command.FunctionBlockUId));
     }
 
     private static string SourceFileOf(string fileName) => Path.ChangeExtension(fileName, "st");
@@ -164,14 +160,6 @@ internal sealed class Serializer : BaseAgent<ISerializerMessage>
         {
             File.Move(from, to);
         }
-    }
-
-    private Task Remove(string fileName, Guid componentUId)
-    {
-        File.Delete(SourceFileOf(fileName));
-        File.Delete(DataFileOf(fileName));
-        _saved.Remove(componentUId);
-        return Task.CompletedTask;
     }
 
     /// <summary>One variable as stored in the data file; scope and property keep their input text.</summary>

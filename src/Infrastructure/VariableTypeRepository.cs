@@ -37,7 +37,6 @@ internal sealed class VariableTypeRepository : BaseAgent
     public VariableTypeRepository(IAgent<Exception> errorHandler, IAgent<LogMessage> logAgent)
         : base(errorHandler, logAgent)
     {
-        RegisterHandler<AppMessages.LoadVariableTypeByName, VariableType?>(query => Task.FromResult(FindByName(query.Name)));
         RegisterHandler<TypeMessages.LoadVariableTypeByName, VariableType?>(query => Task.FromResult(FindByName(query.Name)));
         RegisterHandler<AppMessages.LoadAllVariableTypes, VariableType[]>(_ => Task.FromResult(_types.ToArray()));
         RegisterHandler<TypeMessages.LoadAllVariableTypes, VariableType[]>(_ => Task.FromResult(_types.ToArray()));

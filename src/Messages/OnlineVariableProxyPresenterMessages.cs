@@ -15,10 +15,10 @@ namespace StEditor.Application.Messages
     /// </summary>
     public sealed class ForwardMessage : IOnlineVariableProxyMessage
     {
-        public IAgent? Sender { get; }
+        public IAgent Sender { get; }
         public IOnlineVariableProxyMessage Message { get; }
 
-        public ForwardMessage(IAgent? sender, IOnlineVariableProxyMessage message)
+        public ForwardMessage(IAgent sender, IOnlineVariableProxyMessage message)
         {
             Sender = sender;
             Message = message;

@@ -17,7 +17,6 @@ namespace StEditor.Hosts;
 public sealed class LanguageServer : BaseAgent<ILanguageServerMessage>
 {
     private readonly ConcurrentDictionary<string, string> _openDocuments = new();
-    private readonly ConcurrentQueue<ProgramOpenedV2> _programsOpened = new();
 
     public LanguageServer(IAgent<Exception> errorHandler, IAgent<LogMessage> logAgent)
         : base(errorHandler, logAgent)
@@ -26,18 +25,11 @@ public sealed class LanguageServer : BaseAgent<ILanguageServerMessage>
         RegisterHandler<StopV2>(Stop);
         RegisterHandler<OpenDocumentCommand>(Open);
         RegisterHandler<CloseDocumentCommand>(Close);
-        RegisterHandler<ProgramOpenedV2>(m =>
-        {
-            _programsOpened.Enqueue(m);
-            return Task.CompletedTask;
-        });
         RegisterHandler<VerifyOnlineVariableValueCommand>(Verify);
     }
 
     /// <summary>The open documents: file path → content.</summary>
     public IReadOnlyDictionary<string, string> OpenDocuments => _openDocuments;
-
-    public IReadOnlyCollection<ProgramOpenedV2> ProgramsOpened => [.. _programsOpened];
 
     private static Task Initialize(Initialize message)
     {

@@ -14,13 +14,9 @@ namespace StEditor.Hosts;
 /// </summary>
 public sealed class PlcAdapter : IOnlineVariableAdapter
 {
-    private int _reads;
     private int _stopped;
 
     public ImmutableArray<OnlineVariable> Variables { get; set; } = [];
-
-    /// <summary>How many read cycles have run.</summary>
-    public int Reads => Volatile.Read(ref _reads);
 
     /// <summary>How many read loops have ended.</summary>
     public int Stopped => Volatile.Read(ref _stopped);
@@ -42,7 +38,6 @@ public sealed class PlcAdapter : IOnlineVariableAdapter
                 {
                     await channel.Writer.WriteAsync(variable, cancellationToken);
                 }
-                Interlocked.Increment(ref _reads);
                 await Task.Delay(delayMs, cancellationToken);
             }
         }

@@ -26,7 +26,6 @@ public sealed class Presenter : BaseAgent
         RegisterHandler<StEditorMsg.GetSourceCode, string>(GetSourceCode);
         RegisterHandler<Msg.GetSourceCode, string>(GetSourceCode);
         RegisterHandler<StEditorMsg.MarkAsSaved>(MarkAsSaved);
-        RegisterHandler<Msg.MarkAsSaved>(MarkAsSaved);
     }
 
     public Guid ComponentUId { get; }

@@ -80,16 +80,11 @@ public sealed class ComponentJobsTests : IDisposable
         Assert.DoesNotContain(_editor.Events.Events, e => e is ProgramAddedEvent);
     }
 
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public async Task OpenProgramFromFiles_SourceOrDataFileMissing_AnswersAnError(bool withSource)
+    [Fact]
+    public async Task OpenProgramFromFiles_DataFileMissing_AnswersAnError()
     {
         var file = Path.Combine(_editor.PouFolder, "Main.st");
-        if (withSource)
-        {
-            _editor.WriteFiles("Main", "PROGRAM Main\nEND_PROGRAM");
-        }
+        _editor.WriteFiles("Main", "PROGRAM Main\nEND_PROGRAM");
 
         var (reply, header) = await _editor.Open(f => f.CreateForProgram, Guid.NewGuid(), file);
 

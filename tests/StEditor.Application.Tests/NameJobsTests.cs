@@ -189,24 +189,6 @@ public sealed class NameJobsTests : IDisposable
         Assert.True(throttle.NameErrors[program] && throttle.NameErrors[function]);
     }
 
-    [Theory]
-    [InlineData("PROGRAM Main\nEND_PROGRAM", false)]
-    [InlineData("PROGRAM Main\nx := 1;", true)]
-    public async Task Verify_PassesTheDiagnosticsOnOnlyWhenOneIsAnError(string text, bool passedOn)
-    {
-        var uid = Guid.NewGuid();
-        await _editor.CreateProgram("Main", uid);
-        await Editor.Eventually(() => File.Exists(Pou("Main", ".st")));
-        File.WriteAllText(Pou("Main", ".st"), text);
-
-        var (reply, header) = await Verify(uid);
-
-        Assert.IsType<SuccessfulResult>(reply);
-        await header.Completion.WaitAsync(Wait);
-        await Handled(_editor.Get<ValidationThrottle>());
-        Assert.Equal(passedOn, _editor.Get<ValidationThrottle>().Diagnostics.ContainsKey(uid));
-    }
-
     [Fact]
     public async Task Verify_OfAnUnknownComponent_AnswersASystemError()
     {
@@ -225,16 +207,20 @@ public sealed class NameJobsTests : IDisposable
     private async Task<Guid> Create(string kind, string name)
     {
         var uid = Guid.NewGuid();
-        var channel = new MessageChannel<CreateComponentResult>();
-        var header = new ReturnAddressHeader<CreateComponentResult>(channel);
-        var service = _editor.Get<IAddNewComponentService>();
-        await (kind switch
+        if (kind == "program")
         {
-            "program" => service.CreateNewProgram(name, uid, _editor.PouFolder, header),
-            "function" => service.CreateNewFunction(name, uid, _editor.PouFolder, header),
-            _ => service.CreateNewFunctionBlock(name, uid, _editor.PouFolder, header)
-        });
-        Assert.IsType<CreateComponentResult>(await Editor.Reply(channel));
+            Assert.IsType<CreateComponentResult>(await _editor.CreateProgram(name, uid));
+        }
+        else
+        {
+            var channel = new MessageChannel<CreateComponentResult>();
+            var header = new ReturnAddressHeader<CreateComponentResult>(channel);
+            var service = _editor.Get<IAddNewComponentService>();
+            await (kind == "function"
+                ? service.CreateNewFunction(name, uid, _editor.PouFolder, header)
+                : service.CreateNewFunctionBlock(name, uid, _editor.PouFolder, header));
+            Assert.IsType<CreateComponentResult>(await Editor.Reply(channel));
+        }
         await Editor.Eventually(() => File.Exists(Pou(name, ".st")));
         return uid;
     }

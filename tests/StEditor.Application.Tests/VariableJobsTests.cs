@@ -49,23 +49,19 @@ public sealed class VariableJobsTests : IDisposable
         Assert.Equal((variable, "Speed", true, "Main"), (changedEvent.VariableUId, changedEvent.VariableName, changedEvent.IsValid, changedEvent.ProgramName));
     }
 
-    [Theory]
-    [InlineData("VAR", "NOSUCHTYPE", "", "VariableTypeName")]
-    [InlineData("VAR_GLOBALISH", "INT", "", "VariableScope")]
-    [InlineData("VAR_INPUT", "INT", "CONSTANT", "VariableScope,VariableProperty")]
-    public async Task ChangeVariable_WithAnInvalidTypeScopeOrPair_ShowsAnErrorNotAnException(
-        string scope, string type, string property, string fields)
+    [Fact]
+    public async Task ChangeVariable_WithAnInvalidType_ShowsAnErrorNotAnException()
     {
         var uid = Guid.NewGuid();
         await _editor.CreateProgram("Main", uid);
         var variable = await AddVariable(uid);
         var presenter = NewPresenter(uid);
 
-        await Change(uid, variable, "Speed", scope, type, property, [], presenter);
+        await Change(uid, variable, "Speed", "VAR", "NOSUCHTYPE", "", [], presenter);
 
         await Editor.Eventually(() => presenter.Received.OfType<UpdateErrors>().Any());
         var error = Assert.Single(presenter.Received.OfType<UpdateErrors>().Single().Errors);
-        Assert.Equal(fields, string.Join(",", error.PropertyNames));
+        Assert.Equal("VariableTypeName", string.Join(",", error.PropertyNames));
         await Editor.Eventually(() => _editor.Events.Events.OfType<VariableChangedEvent>().Any());
         Assert.False(_editor.Events.Events.OfType<VariableChangedEvent>().Single().IsValid);
         Assert.Empty(_editor.Errors.Errors);

@@ -40,12 +40,6 @@ public sealed class DomainEventHandler
     internal static DomainEventHandler For<TEvent>(Func<TEvent, Task> handler) where TEvent : DomainEvent =>
         new([(typeof(TEvent), ev => handler((TEvent)ev))]);
 
-    public DomainEventHandler AddHandler<TEvent>(Action<TEvent> handler, IDomainHandlers domainHandlers)
-        where TEvent : DomainEvent => Join(domainHandlers.RegisterHandler(handler));
-
-    public DomainEventHandler AddHandler<TEvent>(Func<TEvent, Task> handler, IDomainHandlers domainHandlers)
-        where TEvent : DomainEvent => Join(domainHandlers.RegisterHandler(handler));
-
     public DomainEventHandler AddTransactionalHandler<TEvent>(Action<TEvent> handler, IDomainHandlers domainHandlers)
         where TEvent : DomainEvent => Join(domainHandlers.RegisterTransactionalHandler(handler));
 

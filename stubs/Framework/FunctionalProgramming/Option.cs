@@ -69,8 +69,6 @@ public readonly struct Option<T> : IEquatable<Option<T>>
         return this;
     }
 
-    public Option<T> OrElse(Func<Option<T>> alternative) => IsSome ? this : alternative();
-
     public Option<T> ThrowIfNone<TException>() where TException : Exception, new()
         => IsSome ? this : throw new TException();
 

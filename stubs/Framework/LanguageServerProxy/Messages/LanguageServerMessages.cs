@@ -30,16 +30,6 @@ public sealed class StopV2(Func<Task> onStopped) : ILanguageServerMessage
     public Func<Task> OnStopped { get; } = onStopped;
 }
 
-/// <summary>Tells the language server that a document was opened with this content.</summary>
-public sealed class ProgramOpenedV2(string content, string fileUri, string languageId) : ILanguageServerMessage
-{
-    public string Content { get; } = content;
-
-    public string FileUri { get; } = fileUri;
-
-    public string LanguageId { get; } = languageId;
-}
-
 /// <summary>Names a source file for the document commands.</summary>
 public sealed class FileIdentifier(string filePath)
 {

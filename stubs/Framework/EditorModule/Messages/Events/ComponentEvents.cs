@@ -1,5 +1,4 @@
 // Stand-in for the outside library EditorModule.Messages.Events: program and component events.
-
 namespace EditorModule.Messages.Events;
 
 public sealed class ProgramAddedEvent : Event

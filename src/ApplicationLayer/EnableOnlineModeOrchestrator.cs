@@ -81,7 +81,8 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
     private Option<FList<Guid>> _componentUIds;
     private Option<Channel<OnlineVariable>> _variableChannel;
     /// <summary>
-    /// Cancelled by the compensation step and disposed on success.
+    /// Cancelled by the compensation step or when a later step fails the saga, and disposed on
+    /// success.
     /// </summary>
     private Option<CancellationTokenSource> _cancellationTokenSource;
     /// <summary>
@@ -141,7 +142,7 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
     /// </summary>
     private Task LoadAllComponentUIds() 
         => TryCatch(() 
-                => Lift((programUIds, functionUIds, functionBlockUIds) 
+                => Lift((programUIds, functionBlockUIds, functionUIds) 
                             => _componentUIds = programUIds
                                 .Concat(functionBlockUIds)
                                 .Concat(functionUIds),
@@ -318,13 +319,15 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
 
     /// <summary>
     /// Sends _failedReason as a SystemErrorResult through the return channel cast to
-    /// IErrorMessageChannel, then completes the header; the two compensation hooks below do the
-    /// same.
+    /// IErrorMessageChannel, cancels a started variable reader, which no compensation stops once a
+    /// later step fails, then completes the header; the two compensation hooks below send and
+    /// complete the same way.
     /// </summary>
     protected override Task OnSagaFailed()
         => ((IErrorMessageChannel)_context.ReturnChannel)
             .Send(new SystemErrorResult(_failedReason.Unwrap()))
             .AsTask()
+            .Then(() => _cancellationTokenSource.Tap(c => { c.Cancel(); c.Dispose(); }))
             .Then(() => _context.Header.Complete());
 
     protected override Task OnCompensationCompleted()

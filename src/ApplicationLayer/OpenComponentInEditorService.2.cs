@@ -166,7 +166,7 @@ namespace StEditor.Application.ApplicationLayer
                         // Both events are sent together, and the failure is not rethrown, so
                         // ShowProgramBy still reports success for a program that fails to parse.
                         await Task.WhenAll(
-                            MarkComponentAsUnavailable(snapshot.ProgramComponentUId, Constants.FunctionPluginName),
+                            MarkComponentAsUnavailable(snapshot.ProgramComponentUId, Constants.ProgramPluginName),
                             _eventHandler.Send(new ProgramRemovedEvent { ProgramName = snapshot.Name, SenderPluginUrn = Urn.FromNss(Constants.ProgramPluginName) }));
                     });
 

@@ -233,7 +233,7 @@ internal sealed class OpenFromFileService : Orchestrator
     /// </summary>
     private Task DeserializeFunction()
     {
-        return TryCatch(DeserializeFunction);
+        return TryCatch(DeserializeFunction).MatchError(HandleFailure);
 
         Task DeserializeFunction()
         {

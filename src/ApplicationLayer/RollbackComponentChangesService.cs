@@ -203,8 +203,8 @@ internal class RollbackComponentChangesService : IRollbackComponentChangesServic
             })
             .MatchAll(() =>
             {
-                // This body runs only when no rename occurred; a rollback that restores the name
-                // leaves the variables as they are.
+                // MatchAll runs this body whether or not the name was restored, so the variables
+                // are rolled back as well.
                 Some(Unit.Default)
                     .Map(_ => (
                         program.GetAllVariables().ToDictionary(v => v.UniqueId),

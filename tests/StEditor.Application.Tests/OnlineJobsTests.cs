@@ -96,6 +96,22 @@ public sealed class OnlineJobsTests : IDisposable
     }
 
     [Fact]
+    public async Task EnableOnlineMode_WhenAStepAfterThePivotFails_StopsTheReaderToo()
+    {
+        await _editor.Initialize();
+        await OpenProgram(Guid.NewGuid());
+        // The program's editor stays open while its repository is cleared, so its monitoring cannot start.
+        await _editor.Get<IRepositoryAgent<Domain.ProgramCode.Program>>().Send(new ResetRepository());
+        var channel = new MessageChannel<EnableOnlineModeResult>();
+
+        await _editor.Get<IEnableOnlineModeOrchestratorFactory>()
+            .Create(new EnableOnlineModeContext(channel, [], 7, new CompletionHeader())).Start();
+
+        Assert.IsType<SystemErrorResult>(await Editor.Reply(channel));
+        await Editor.Eventually(() => _editor.Get<PlcAdapter>().Stopped == 1);
+    }
+
+    [Fact]
     public async Task DisableOnlineMode_RemovesTheDebuggerLocationDisablesTheBreakpointsAndSwitchesTheViewsBack()
     {
         await _editor.Initialize();

@@ -65,8 +65,7 @@ namespace StEditor.Application
 
         /// <summary>
         /// The component UId, line and offset form the location. The stored display state is
-        /// wrapped in EnabledDebug when online mode is on, and in DisabledDebug otherwise. A
-        /// Blocked state throws, because the state conversion accepts only Enabled and Disabled.
+        /// wrapped in EnabledDebug when online mode is on, and in DisabledDebug otherwise.
         /// </summary>
         internal static Breakpoint From(BreakpointData data, bool isOnlineModeEnabled)
         {
@@ -135,7 +134,8 @@ namespace StEditor.Application
         }
 
         /// <summary>
-        /// Only Disabled and Enabled are mapped. Blocked and any other value throw
+        /// Disabled, Enabled and Blocked are mapped; Blocked also means the line has a breakpoint,
+        /// so it is taken as blocked from the enabled state. Any other value throws
         /// NotSupportedException.
         /// </summary>
         internal static BreakpointState From(BreakpointDisplayState state)
@@ -144,6 +144,7 @@ namespace StEditor.Application
             {
                 BreakpointDisplayState.Disabled => new DisabledBreakpoint(),
                 BreakpointDisplayState.Enabled => new EnabledBreakpoint(),
+                BreakpointDisplayState.Blocked => new BlockedBreakpoint(new EnabledBreakpoint()),
                 _ => throw new NotSupportedException()
             };
         }

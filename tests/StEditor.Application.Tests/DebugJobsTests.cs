@@ -36,6 +36,7 @@ public sealed class DebugJobsTests : IDisposable
     [InlineData(false, BreakpointDisplayState.Enabled, false)]
     [InlineData(true, BreakpointDisplayState.Enabled, true)]
     [InlineData(true, BreakpointDisplayState.Disabled, false)]
+    [InlineData(true, BreakpointDisplayState.Blocked, false)]
     public async Task AddNewBreakpoint_StoresItInTheModesWrapperAndAnnouncesOnlyAnEnabledOneOnline(
         bool online, BreakpointDisplayState state, bool announced)
     {
@@ -63,20 +64,6 @@ public sealed class DebugJobsTests : IDisposable
         {
             Assert.Empty(_editor.Events.Events.OfType<EnabledBreakpointsAddedEvent>());
         }
-    }
-
-    [Fact]
-    public async Task AddNewBreakpoint_InTheBlockedState_GoesToTheErrorHandlerAndStoresNothing()
-    {
-        await _editor.Initialize();
-        var saga = _editor.Get<IAddNewBreakpointServiceFactory>().Create();
-
-        await saga.Send(new ConfigureForOnlineMode(Data(_main, 2, BreakpointDisplayState.Blocked), EditorUrn));
-        await saga.Start();
-
-        await Editor.Eventually(() => _editor.Errors.Errors.OfType<NotSupportedException>().Any());
-        Assert.Empty(await Breakpoints());
-        Assert.Empty(_editor.Events.Events.OfType<BreakpointsStateChangedEvent>());
     }
 
     // J24
@@ -148,17 +135,20 @@ public sealed class DebugJobsTests : IDisposable
     }
 
     [Fact]
-    public async Task UpdateBy_WithABlockedBreakpoint_GoesToTheErrorHandlerAndKeepsTheStoredOnes()
+    public async Task UpdateBy_WithABlockedBreakpoint_RestoresItBlockedFromEnabled()
     {
         await _editor.Initialize();
         await Seed(At(_main, 1, 0, new DisabledDebug(new EnabledBreakpoint())));
 
         await _editor.Get<IUpdateComponentBreakpointsService>().UpdateBy(
-            _main, FList.CreateRange(Data(_main, 4, BreakpointDisplayState.Blocked)), false);
+            _main, FList.CreateRange(Data(_main, 4, BreakpointDisplayState.Blocked)), true);
 
-        await Editor.Eventually(() => _editor.Errors.Errors.OfType<NotSupportedException>().Any());
-        Assert.Equal(1, Assert.Single(await Breakpoints()).Location.LineNumber);
-        Assert.Empty(_editor.Events.Events.OfType<BreakpointsStateChangedEvent>());
+        await Editor.Eventually(() => _editor.Events.Events.OfType<BreakpointsStateChangedEvent>().Any());
+        var restored = Assert.Single(await Breakpoints());
+        Assert.Equal(4, restored.Location.LineNumber);
+        Assert.IsType<BlockedBreakpoint>(Assert.IsType<EnabledDebug>(restored.State).CurrentState);
+        Assert.IsType<EnabledBreakpoint>(Assert.IsType<DisabledDebug>(restored.DisableDebug().State).CurrentState);
+        Assert.Empty(_editor.Errors.Errors);
     }
 
     // J27

@@ -37,8 +37,9 @@ internal sealed class UpdateComponentBreakpointsService : IUpdateComponentBreakp
 
   /// <summary>
   /// Replaces all stored breakpoints of the component with the given ones, each wrapped for online
-  /// or offline mode, and then announces the change. A failure, such as a Blocked state that the
-  /// translation refuses, goes to the error handler and leaves the stored breakpoints as they were.
+  /// or offline mode, and then announces the change. A failure, such as a state that the
+  /// translation does not know, goes to the error handler and leaves the stored breakpoints as they
+  /// were.
   /// </summary>
   public Task UpdateBy(Guid componentUId, FList<BreakpointData> breakpoints, bool isOnlineModeEnabled) =>
     _debugModeRepository.Send(new UpdateDebugMode(

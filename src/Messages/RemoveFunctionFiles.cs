@@ -12,12 +12,12 @@ namespace StEditor.Application.Messages
         internal string TemplateFileName { get; }
 
         /// <summary>
-        /// The second argument is stored as FunctionUId, whatever its parameter name says.
+        /// The second argument is stored as FunctionUId.
         /// </summary>
-        internal RemoveFunctionFiles(string templateFileName, Guid programCodeUId)
+        internal RemoveFunctionFiles(string templateFileName, Guid functionUId)
         {
             TemplateFileName = templateFileName;
-            FunctionUId = programCodeUId;
+            FunctionUId = functionUId;
         }
     }
 }

@@ -41,31 +41,31 @@ public sealed class StEditorApplicationModule : NinjectModule
         Bind<IValidateVariablesService>().To<ValidateVariablesService>().InSingletonScope();
         Bind<IActualizeBreakpointService>().To<ActualizeBreakpointService>().InSingletonScope();
 
-        // Services of the jobs.
+        // Services.
         Bind<IInitializeStEditorService>().To<InitializeStEditorService>().InSingletonScope();
         Bind<IAddNewComponentService>().To<AddNewComponentService>().InSingletonScope();
         Bind<IAddNewVariableService>().To<AddNewVariableService>().InSingletonScope();
 
-        // Components (J3-J7).
+        // Components.
         Bind<IOpenFromFileServiceOrchestratorFactory>().To<OpenFromFileServiceOrchestratorFactory>().InSingletonScope();
         Bind<IOpenComponentInEditorService>().To<OpenComponentInEditorService>().InSingletonScope();
         Bind<ISaveComponentService>().To<SaveComponentService>().InSingletonScope();
         Bind<IBuildComponentService>().To<BuildComponentService>().InSingletonScope();
         Bind<IRemoveComponentService>().To<RemoveComponentService>().InSingletonScope();
 
-        // Names (J8-J10, J12).
+        // Names.
         Bind<IRenameComponentOrchestratorFactory>().To<RenameComponentOrchestratorFactory>().InSingletonScope();
         Bind<ISyncComponentNameOrchestratorFactory>().To<SyncComponentNameOrchestratorFactory>().InSingletonScope();
         Bind<IChangeFileNameService>().To<ChangeFileNameService>().InSingletonScope();
         Bind<IVerifyComponentOrchestratorFactory>().To<VerifyComponentOrchestratorFactory>().InSingletonScope();
 
-        // Variables and state (J11, J14-J16).
+        // Variables and state.
         Bind<IChangeVariableService>().To<ChangeVariableService>().InSingletonScope();
         Bind<IRemoveVariableService>().To<RemoveVariableService>().InSingletonScope();
         Bind<IRollbackComponentOrchestratorFactory>().To<RollbackComponentOrchestratorFactory>().InSingletonScope();
         Bind<IResetAllService>().To<ResetAllService>().InSingletonScope();
 
-        // Online mode (J17-J22).
+        // Online mode.
         Bind<IEnableOnlineModeOrchestratorFactory>().To<EnableOnlineModeOrchestratorFactory>().InSingletonScope();
         Bind<IDisableOnlineModeServiceFactory>().To<DisableOnlineModeServiceFactory>().InSingletonScope();
         Bind<IUpdateOnlineVariableService>().To<UpdateOnlineVariableService>().InSingletonScope();
@@ -73,7 +73,7 @@ public sealed class StEditorApplicationModule : NinjectModule
         Bind<IVerifyOnlineVariableService>().To<VerifyOnlineVariableService>().InSingletonScope();
         Bind<IRemoveOnlineVariablesServiceFactory>().To<RemoveOnlineVariablesServiceFactory>().InSingletonScope();
 
-        // Debugging (J23-J30).
+        // Debugging.
         Bind<IAddNewBreakpointServiceFactory>().To<AddNewBreakpointServiceFactory>().InSingletonScope();
         Bind<IRemoveBreakpointServiceFactory>().To<RemoveBreakpointServiceFactory>().InSingletonScope();
         Bind<IUpdateBreakpointCollectionServiceFactory>().To<UpdateBreakpointCollectionServiceFactory>().InSingletonScope();

@@ -9,11 +9,11 @@ public class UpdateName
     public string FileName { get; }
 
     /// <summary>
-    /// The newTitle argument is stored as NewName.
+    /// The newName argument is stored as NewName.
     /// </summary>
-    internal UpdateName(string newTitle, string fileName)
+    internal UpdateName(string newName, string fileName)
     {
-        NewName = newTitle;
+        NewName = newName;
         FileName = fileName;
     }
 }

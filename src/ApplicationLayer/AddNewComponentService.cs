@@ -83,7 +83,7 @@ namespace StEditor.Application.ApplicationLayer
             return programFileName.Match(
                 programFileName => _programCodeRepo.Send(new CreateProgram(Program.Create(Guid.NewGuid(), new Name(value: programName, fileName: programFileName), programComponentUId),
                     snapshot => HandleProgramStored(snapshot, header.ReturnChannel)))
-                .Then(() => _programCodeRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(programName: programName)).AsOption()
+                .Then(() => _programCodeRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(componentName: programName)).AsOption()
                     .Tap(programUids => SendProgramEvent(programUids, programName, programComponentUId, Urn.FromNss(Constants.ProgramPluginName)))
                     .Bind(_ => LoadComponentUIdsByNameFromAllRepositories(programName))
                     .Tap(componentUIds => ProduceNameIntersectionEvents(programComponentUId, programName, componentUIds, Urn.FromNss(Constants.ProgramPluginName)))
@@ -190,9 +190,9 @@ namespace StEditor.Application.ApplicationLayer
         {
             return Prelude.Lift<FList<Guid>, FList<Guid>, FList<Guid>, Option<FList<Guid>>>(
                 (programUids, functionUIds, functionBlockUids) => (programUids ?? FList.CreateRange<Guid>()).Concat(functionUIds ?? FList.CreateRange<Guid>()).Concat(functionBlockUids ?? FList.CreateRange<Guid>()).ToFList().AsOption())(
-                _programCodeRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(programName: componentName)),
-                _functionRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(programName: componentName)),
-                _functionBlockRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(programName: componentName))
+                _programCodeRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(componentName: componentName)),
+                _functionRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(componentName: componentName)),
+                _functionBlockRepo.AsReplyAgent().Ask<FList<Guid>>(new LoadComponentUIdsByName(componentName: componentName))
             );
         }
 

@@ -26,7 +26,7 @@ internal abstract class ComponentRepository<TAggregate> : BaseAgent, IRepository
         // Names that differ only in case count as the same name.
         RegisterHandler<LoadComponentUIdsByName, FList<Guid>>(query =>
             Task.FromResult(_components.Values
-                .Where(component => string.Equals(ComponentNameOf(component).Value, query.ProgramName, StringComparison.OrdinalIgnoreCase))
+                .Where(component => string.Equals(ComponentNameOf(component).Value, query.ComponentName, StringComparison.OrdinalIgnoreCase))
                 .Select(ComponentUIdOf)
                 .ToFList()));
         RegisterHandler<LoadAllComponentUIds, FList<Guid>>(_ => Task.FromResult(_components.Keys.ToFList()));

@@ -1,16 +1,16 @@
 /*
- * Requests the component UIds that match a program name, and can be created only inside this
+ * Requests the component UIds that match a component name, and can be created only inside this
  * assembly.
  */
 namespace StEditor.Application.Messages
 {
     public sealed class LoadComponentUIdsByName
     {
-        public string ProgramName { get; }
+        public string ComponentName { get; }
 
-        internal LoadComponentUIdsByName(string programName)
+        internal LoadComponentUIdsByName(string componentName)
         {
-            ProgramName = programName;
+            ComponentName = componentName;
         }
     }
 }

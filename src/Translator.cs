@@ -50,15 +50,15 @@ namespace StEditor.Application
         internal static IImmutableList<ApplicationLayer.VariableError> To(IEnumerable<ProgramCodeError> errors)
         {
             // The list copy lets the input be read twice, once for each OfType pass.
-            var c = errors.ToList();
+            var errorList = errors.ToList();
             // This query is deferred, so it is evaluated again, building new error objects, for
             // each intersection error and once more when the result is assembled.
-            var propertyErrors = c.OfType<Domain.ProgramCode.Errors.VariableError>().Select(To);
+            var propertyErrors = errorList.OfType<Domain.ProgramCode.Errors.VariableError>().Select(To);
             // Each intersection error can add one entry per intersected UId. For example, an
             // intersection on "Speed" with three UIds adds three identical VariableName errors,
             // unless a name error for "speed" (matched case-insensitively) is already present, in
             // which case it adds none.
-            var intersectionErrors = c.OfType<VariableNamesIntersectionError>().SelectMany(error => To(error, propertyErrors.ToArray()));
+            var intersectionErrors = errorList.OfType<VariableNamesIntersectionError>().SelectMany(error => To(error, propertyErrors.ToArray()));
 
             return ImmutableList.Create(propertyErrors.Concat(intersectionErrors).ToArray());
         }

@@ -54,12 +54,12 @@ internal sealed class Breakpoint : ValueObject<Breakpoint>
 
     public Breakpoint Enable()
     {
-        return this.ChangeState(currentState => (currentState is EnabledDebug enabledDebug2 && enabledDebug2.ToEnabled()) || (currentState is DisabledDebug disabledDebug && disabledDebug.ToEnabled()));
+        return this.ChangeState(currentState => (currentState is EnabledDebug enabledDebug && enabledDebug.ToEnabled()) || (currentState is DisabledDebug disabledDebug && disabledDebug.ToEnabled()));
     }
 
     public Breakpoint Disable()
     {
-        return this.ChangeState(currentState => (currentState is EnabledDebug enabledDebug2 && enabledDebug2.ToDisabled()) || (currentState is DisabledDebug disabledDebug && disabledDebug.ToDisabled()));
+        return this.ChangeState(currentState => (currentState is EnabledDebug enabledDebug && enabledDebug.ToDisabled()) || (currentState is DisabledDebug disabledDebug && disabledDebug.ToDisabled()));
     }
 
     public Breakpoint Block()

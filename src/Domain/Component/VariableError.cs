@@ -25,12 +25,12 @@ public sealed class VariableError
     /// Only this assembly can create an error. Omitted details default to null and reach the Option
     /// properties through an implicit conversion from string.
     /// </summary>
-    internal VariableError(ImmutableArray<string> propertyNames, string message, string variableName, string? variableTypeNameName = null, string? variableScope = null, string? variableProperty = null, string? variableDefaultValue = null)
+    internal VariableError(ImmutableArray<string> propertyNames, string message, string variableName, string? variableTypeName = null, string? variableScope = null, string? variableProperty = null, string? variableDefaultValue = null)
     {
         PropertyNames = propertyNames;
         Message = message;
         VariableName = variableName;
-        VariableTypeName = variableTypeNameName;
+        VariableTypeName = variableTypeName;
         VariableScope = variableScope;
         VariableProperty = variableProperty;
         VariableDefaultValue = variableDefaultValue;

@@ -34,9 +34,9 @@ internal sealed class Function : AggregateRoot<Guid>
     /// <summary>
     /// The third argument is stored as FunctionComponentUId.
     /// </summary>
-    public static Function Create(Guid uniqueId, Name name, Guid programComponentUId)
+    public static Function Create(Guid uniqueId, Name name, Guid functionComponentUId)
     {
-        return new Function(uniqueId, name, programComponentUId);
+        return new Function(uniqueId, name, functionComponentUId);
     }
     
     public static Function FromSnapshot(FunctionSnapshot snapshot)

@@ -33,9 +33,9 @@ internal sealed class FunctionBlock : AggregateRoot<Guid>
     /// <summary>
     /// The third argument is stored as FunctionBlockComponentUId.
     /// </summary>
-    public static FunctionBlock Create(Guid uniqueId, Name name, Guid programComponentUId)
+    public static FunctionBlock Create(Guid uniqueId, Name name, Guid functionBlockComponentUId)
     {
-        return new FunctionBlock(uniqueId, name, programComponentUId);
+        return new FunctionBlock(uniqueId, name, functionBlockComponentUId);
     }
     
     public static FunctionBlock FromSnapshot(FunctionBlockSnapshot snapshot)

@@ -33,14 +33,14 @@ internal sealed class ValidateVariablesService : IValidateVariablesService
         // case. An unknown type becomes a VariableTypeError.
         return Prelude.Ok<IEnumerable<ProgramCodeError>>(program.CheckVariablesForValidity(typesList.Select(type => type.Name)))
             .Map(program.GetAllVariables()
-                    .Select(variable => (variable, typeName: program.GetVariableTypeNameByUId(variable.UniqueId)
+                    .Select(variable => (variable, type: program.GetVariableTypeNameByUId(variable.UniqueId)
                         .Match(
                             variableTypeName => typesList.SingleOrDefault(type => String.Equals(type.Name, variableTypeName, StringComparison.OrdinalIgnoreCase)).AsOption(),
                             () => throw new InvalidOperationException()
                         ))
                     )
-                    .Select(type => type.typeName.Match(variableType => ValidateDefaultValue(variableType, program, type.variable),
-                            () => Result<Option<VariableError>>.Ok(Prelude.Some<VariableError>(new VariableTypeError(Resources.InvalidVariableTypeName, type.variable.UniqueId, type.variable.Name, type.variable.TypeName)))
+                    .Select(pair => pair.type.Match(variableType => ValidateDefaultValue(variableType, program, pair.variable),
+                            () => Result<Option<VariableError>>.Ok(Prelude.Some<VariableError>(new VariableTypeError(Resources.InvalidVariableTypeName, pair.variable.UniqueId, pair.variable.Name, pair.variable.TypeName)))
                         )
                     )
                     .Sequence()

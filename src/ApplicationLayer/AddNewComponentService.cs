@@ -76,7 +76,7 @@ namespace StEditor.Application.ApplicationLayer
             // The combined folder plus name must be under 260 characters. For example, a
             // 7-character folder, a separator and a 252-character name total 260 and are rejected;
             // a 251-character name totals 259 and passes.
-            var programFileName = Prelude.Some(Path.Combine(componentPath, programName)).Where(programFileName => programFileName.Length < 260);
+            var programFileName = Prelude.Some(Path.Combine(componentPath, programName)).Where(programFileName => programFileName.Length < Constants.MaxFileNameLength);
             // On Some, the path is stored and the names are checked. On None, a
             // UserProjectErrorResult with warning code 0 and the program plugin name is sent, and
             // no repository is contacted.
@@ -99,7 +99,7 @@ namespace StEditor.Application.ApplicationLayer
         public Task CreateNewFunction(string functionName, Guid functionComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header)
         {
             // Uses the same under-260-character limit on the combined path as programs.
-            var functionFileName = Prelude.Some(Path.Combine(projectPath, functionName)).Where(functionFileName => functionFileName.Length < 260);
+            var functionFileName = Prelude.Some(Path.Combine(projectPath, functionName)).Where(functionFileName => functionFileName.Length < Constants.MaxFileNameLength);
             return functionFileName.Match(
                 functionFileName => _functionRepo.Send(new CreateFunction(Function.Create(Guid.NewGuid(), new Name(value: functionName, fileName: functionFileName), functionComponentUId),
                         snapshot => HandleFunctionStored(snapshot, header.ReturnChannel)))
@@ -115,7 +115,7 @@ namespace StEditor.Application.ApplicationLayer
         /// </summary>
         public Task CreateNewFunctionBlock(string functionBlockName, Guid functionBlockComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header)
         {
-            var functionBlockFileName = Prelude.Some(Path.Combine(projectPath, functionBlockName)).Where(functionBlockFileName => functionBlockFileName.Length < 260);
+            var functionBlockFileName = Prelude.Some(Path.Combine(projectPath, functionBlockName)).Where(functionBlockFileName => functionBlockFileName.Length < Constants.MaxFileNameLength);
             return functionBlockFileName.Match(
                 functionBlockFileName => _functionBlockRepo.Send(new CreateFunctionBlock(FunctionBlock.Create(Guid.NewGuid(), new Name(value: functionBlockName, fileName: functionBlockFileName), functionBlockComponentUId),
                         snapshot => HandleFunctionBlockStored(snapshot, header.ReturnChannel)))

@@ -266,7 +266,7 @@ internal sealed class RenameComponentOrchestrator : Orchestrator
 
 				// Example: a source code file name of 261 characters is rejected here, while one
 				// of 260 passes. Neither the old name nor the plugin URN is stored on this path.
-				if (tuple.newName.GetSourceCodeFileName().Length > 260)
+				if (tuple.newName.GetSourceCodeFileName().Length > Constants.MaxFileNameLength)
 				{
 					// The error names the program plugin and carries the old name value.
 					_userError = new UserProjectErrorResult(
@@ -312,7 +312,7 @@ internal sealed class RenameComponentOrchestrator : Orchestrator
 						.Then(() => RejectSaga("Names are Equal"));
 				}
 
-				if (tuple.newName.GetSourceCodeFileName().Length > 260)
+				if (tuple.newName.GetSourceCodeFileName().Length > Constants.MaxFileNameLength)
 				{
 					_userError = new UserProjectErrorResult(
 						ImmutableArray.Create(
@@ -356,7 +356,7 @@ internal sealed class RenameComponentOrchestrator : Orchestrator
 						.Then(() => RejectSaga("Names are Equal"));
 				}
 
-				if (tuple.newName.GetSourceCodeFileName().Length > 260)
+				if (tuple.newName.GetSourceCodeFileName().Length > Constants.MaxFileNameLength)
 				{
 					_userError = new UserProjectErrorResult(
 						ImmutableArray.Create(

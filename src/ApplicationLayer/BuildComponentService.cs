@@ -60,7 +60,7 @@ internal class BuildComponentService : IBuildComponentService
                         {
                             UniqueId = program.ProgramComponentUId,
                             Name = program.ComponentName.Value,
-                            FileName = Path.ChangeExtension(program.ComponentName.FileName, "st"),
+                            FileName = Path.ChangeExtension(program.ComponentName.FileName, Constants.SourceCodeExtension),
                             SourceCode = sourceCode
                         }
                     })
@@ -92,7 +92,7 @@ internal class BuildComponentService : IBuildComponentService
                         {
                             UniqueId = function.FunctionComponentUId,
                             Name = function.ComponentName.Value,
-                            FileName = Path.ChangeExtension(function.ComponentName.FileName, "st"),
+                            FileName = Path.ChangeExtension(function.ComponentName.FileName, Constants.SourceCodeExtension),
                             SourceCode = sourceCode
                         }
                     })
@@ -122,7 +122,7 @@ internal class BuildComponentService : IBuildComponentService
                             {
                                 UniqueId = functionBlock.FunctionBlockComponentUId,
                                 Name = functionBlock.ComponentName.Value,
-                                FileName = Path.ChangeExtension(functionBlock.ComponentName.FileName, "st"),
+                                FileName = Path.ChangeExtension(functionBlock.ComponentName.FileName, Constants.SourceCodeExtension),
                                 SourceCode = sourceCode
                             }
                         })

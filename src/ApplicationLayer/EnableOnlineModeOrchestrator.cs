@@ -411,7 +411,7 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
             .Tap(programCode => _eventHandler.Send(new ProgramMonitoringStartedEvent
             {
                 ProgramComponentUId = componentUId,
-                FileName = ChangeExtension(programCode.ComponentName.FileName, "st"),
+                FileName = ChangeExtension(programCode.ComponentName.FileName, Constants.SourceCodeExtension),
                 SenderPluginUrn = Urn.FromNss(Constants.ProgramPluginName)
             }));
 }

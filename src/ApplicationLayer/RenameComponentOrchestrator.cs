@@ -693,7 +693,7 @@ internal sealed class RenameComponentOrchestrator : Orchestrator
 				.Choose(breakpoint =>
 					Prelude.Some()
 						.Where(_ => breakpoint.Location.ComponentUId == componentUId)
-						.Map(_ => breakpoint.WithNewFileName(Path.ChangeExtension(newFileName, "st"))));
+						.Map(_ => breakpoint.WithNewFileName(Path.ChangeExtension(newFileName, Constants.SourceCodeExtension))));
 
 	/// <summary>
 	/// Publishes the event captured during the repository rename, if there was one, to the event

@@ -43,7 +43,7 @@ internal sealed class InitializeStEditorService : IInitializeStEditorService
         // debug modes.
         return Task.WhenAll(
             _lspDispatcher.Send(new Initialize(
-                Path.Combine(Path.GetDirectoryName(projectFileName), "POU"),
+                Path.Combine(Path.GetDirectoryName(projectFileName), Constants.PouCatalogName),
                 tokenTypes, 
                 tuple => _presenterManager.Send(new PresenterManager.LanguageServerInitialized(
                     FList.CreateRange(tuple.PouNames.AsSpan().ToArray()),

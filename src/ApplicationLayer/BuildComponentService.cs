@@ -51,7 +51,7 @@ internal class BuildComponentService : IBuildComponentService
         // throws instead of sending an empty result.
         Task<Option<ValueTask>> ReturnBuildedComponentResult(Program program)
         {
-            var buildResult = GetComponentSourceCode(program.ProgramComponentUId, program.ComponentName.FileName)
+            return GetComponentSourceCode(program.ProgramComponentUId, program.ComponentName.FileName)
                 .IfNone(() => throw new InvalidOperationException())
                 .Map(sourceCode => returnChannel.Send(
                     new BuildComponentResult
@@ -65,7 +65,6 @@ internal class BuildComponentService : IBuildComponentService
                         }
                     })
                 );
-            return buildResult;
         }
 
         // A component id with no matching program is an error and throws; nothing is sent to the
@@ -83,7 +82,7 @@ internal class BuildComponentService : IBuildComponentService
     {
         Task<Option<ValueTask>> ReturnBuildedComponentResult(Function function)
         {
-            var buildResult = GetComponentSourceCode(function.FunctionComponentUId, function.ComponentName.FileName)
+            return GetComponentSourceCode(function.FunctionComponentUId, function.ComponentName.FileName)
                 .IfNone(() => throw new InvalidOperationException())
                 .Map(sourceCode => returnChannel.Send(
                     new BuildComponentResult
@@ -97,7 +96,6 @@ internal class BuildComponentService : IBuildComponentService
                         }
                     })
                 );
-            return buildResult;
         }
 
         // A missing function throws rather than reporting an empty result.
@@ -113,7 +111,7 @@ internal class BuildComponentService : IBuildComponentService
     {
         Task<Option<ValueTask>> ReturnBuildedComponentResult(FunctionBlock functionBlock)
         {
-            var buildResult = GetComponentSourceCode(functionBlock.FunctionBlockComponentUId, functionBlock.ComponentName.FileName)
+            return GetComponentSourceCode(functionBlock.FunctionBlockComponentUId, functionBlock.ComponentName.FileName)
                 .IfNone(() => throw new InvalidOperationException())
                 .Map(sourceCode => returnChannel.Send(
                         new BuildComponentResult
@@ -127,7 +125,6 @@ internal class BuildComponentService : IBuildComponentService
                             }
                         })
                 );
-            return buildResult;
         }
 
         // A missing function block throws rather than reporting an empty result.

@@ -108,12 +108,11 @@ internal sealed class OpenFromFileService : Orchestrator
 
     private Task DeserializeProgram()
     {
-        Task<Result<ProgramSnapshot>> task =
-            _serializer.Ask<Result<ProgramSnapshot>>(new DeserializeProgram(_context.FileNames, _context.ComponentUId,
-                _context.ReturnChannel));
         // A successful Result goes on to repository creation; a failed one records the exception
         // and fails the saga.
-        return task.Match(snapshot => UpdateCode(snapshot), HandleFailure);
+        return _serializer.Ask<Result<ProgramSnapshot>>(new DeserializeProgram(_context.FileNames, _context.ComponentUId,
+                _context.ReturnChannel))
+            .Match(snapshot => UpdateCode(snapshot), HandleFailure);
 
 
         // Along with the domain object, the repository receives the persist callback and a
@@ -237,11 +236,10 @@ internal sealed class OpenFromFileService : Orchestrator
 
         Task DeserializeFunction()
         {
-            Task<Result<FunctionSnapshot>> task =
-                _serializer.Ask<Result<FunctionSnapshot>>(new DeserializeFunction(_context.ReturnChannel,
-                    _context.FileNames, _context.ComponentUId));
             // A failed Result goes to HandleFailure, just as on the program path.
-            return task.Match(snapshot => UpdateCode(snapshot), HandleFailure);
+            return _serializer.Ask<Result<FunctionSnapshot>>(new DeserializeFunction(_context.ReturnChannel,
+                    _context.FileNames, _context.ComponentUId))
+                .Match(snapshot => UpdateCode(snapshot), HandleFailure);
         }
 
         Task UpdateCode(FunctionSnapshot snapshot) => _functionRepo.Send(
@@ -272,10 +270,9 @@ internal sealed class OpenFromFileService : Orchestrator
     /// </summary>
     private Task DeserializeFunctionBlock()
     {
-        Task<Result<FunctionBlockSnapshot>> task =
-            _serializer.Ask<Result<FunctionBlockSnapshot>>(
-                new DeserializeFunctionBlock(_context.ReturnChannel, _context.FileNames, _context.ComponentUId));
-        return task.Match(snapshot => UpdateCode(snapshot), HandleFailure);
+        return _serializer.Ask<Result<FunctionBlockSnapshot>>(
+                new DeserializeFunctionBlock(_context.ReturnChannel, _context.FileNames, _context.ComponentUId))
+            .Match(snapshot => UpdateCode(snapshot), HandleFailure);
 
         Task UpdateCode(FunctionBlockSnapshot snapshot) =>
             _functionBlockRepo.Send(new FunctionBlockRepository.CreateFunctionBlock(
@@ -316,12 +313,11 @@ internal sealed class OpenFromFileService : Orchestrator
     /// </summary>
     protected override Task OnSagaCompleted()
     {
-        OpenComponentFromFileResult result = new()
-        {
-            Component = _component.Unwrap()
-        };
         return _context.ReturnChannel
-            .Send(result)
+            .Send(new OpenComponentFromFileResult
+            {
+                Component = _component.Unwrap()
+            })
             .AsTask()
             .Then(_context.Header.Complete);
     }

@@ -194,7 +194,7 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
                             .Ask<string>(new StEditorPresenterMessages.GetSourceCode())
                             .AsOption()
                         , () => _serializer
-                            .Ask<Option<string>>(new ReadSourceCodeFile($"{Path.Combine(GetDirectoryName(tuple.FileName) ?? throw new InvalidOperationException(), GetFileNameWithoutExtension(tuple.FileName))}")))
+                            .Ask<Option<string>>(new ReadSourceCodeFile(Path.Combine(GetDirectoryName(tuple.FileName) ?? throw new InvalidOperationException(), GetFileNameWithoutExtension(tuple.FileName)))))
                     .Then(sourceCodeOption => sourceCodeOption.ThrowIfNone<InvalidOperationException>()
                         .Tap(sourceCode => _sourcesCode[tuple.ComponentUId] = sourceCode)
                         .Tap(sourceCode => _sourceCodeLines[tuple.ComponentUId] = codeSplitter(sourceCode)))))

@@ -61,10 +61,10 @@ namespace StEditor.Application.ApplicationLayer
             var scope = VariableScopeEnum.Var.ToString().ToUpperInvariant();
             var variableProperties = string.Empty;
             var uid = Guid.NewGuid();
-            var header = $"{scope}_";
+            var nameTemplate = $"{scope}_";
             // The name is generated from all existing variable names before AddVariable runs, so
             // it is checked against the program's variables as they stood before the addition.
-            var variableName = _generateUniqueVariableNameService.GenerateByTemplateName(header, program.GetAllVariableNames());
+            var variableName = _generateUniqueVariableNameService.GenerateByTemplateName(nameTemplate, program.GetAllVariableNames());
             program.Execute(new AddVariable(new Variable(uid, variableName, new VariableScope(scope), defaultType.Name, new VariableProperty(variableProperties), string.Empty, null)));
             // Both notifications go out concurrently with the same UId, name and type. The event
             // also carries the program's component name.

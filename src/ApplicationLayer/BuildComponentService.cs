@@ -140,7 +140,7 @@ internal class BuildComponentService : IBuildComponentService
     private Task<Option<string>> GetComponentSourceCode(Guid componentUId, string fileNameTemplate)
     {
         return _presenterManager.Ask<IReplyAgent>(new PresenterManager.GetPresenterByComponentUId(componentUId)).AsOption()
-            .Match(_ => _.Ask<string>(new GetSourceCode()).AsOption(),
+            .Match(presenter => presenter.Ask<string>(new GetSourceCode()).AsOption(),
                 () => _serializer.Ask<Option<string>>(new ReadSourceCodeFile(fileNameTemplate)));
     }
 }

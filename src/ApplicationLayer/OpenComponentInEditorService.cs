@@ -266,17 +266,17 @@ internal sealed class OpenComponentInEditorService : IOpenComponentInEditorServi
 	/// concurrently through WhenAll, so their order is not fixed. Otherwise only the restoration
 	/// runs.
 	/// </summary>
-	private Task HandleProgramPresenterAdded(PresenterAdded c, string fileName) =>
+	private Task HandleProgramPresenterAdded(PresenterAdded presenterAdded, string fileName) =>
 		Task.WhenAll(
-			c.IsOnlineModeEnabled
+			presenterAdded.IsOnlineModeEnabled
 				? _eventHandler.Send(new ProgramMonitoringStartedEvent
 				{
 					SenderPluginUrn = Urn.FromNss(Constants.ProgramPluginName),
 					FileName = fileName,
-					ProgramComponentUId = c.ComponentUId
+					ProgramComponentUId = presenterAdded.ComponentUId
 				})
 				: Task.CompletedTask,
-			HandlePresenterAdded(c, fileName));
+			HandlePresenterAdded(presenterAdded, fileName));
 
 	/// <summary>
 	/// The breakpoint path drops the extension but keeps the directory: "src/Main.st" becomes
@@ -284,26 +284,26 @@ internal sealed class OpenComponentInEditorService : IOpenComponentInEditorServi
 	/// there. A null directory, as for a root path, throws. Breakpoints are always restored;
 	/// possible locations and the debugger marker are only loaded in online mode.
 	/// </summary>
-	private Task HandlePresenterAdded(PresenterAdded c, string fileName) =>
+	private Task HandlePresenterAdded(PresenterAdded presenterAdded, string fileName) =>
 		Task.WhenAll(
 			ActualizeBreakpointLocationsBy(
-				c.ComponentUId,
+				presenterAdded.ComponentUId,
 				Path.Combine(Path.GetDirectoryName(fileName) ?? throw new InvalidOperationException(),
 					Path.GetFileNameWithoutExtension(fileName)),
-				c.Presenter),
-			c.IsOnlineModeEnabled
+				presenterAdded.Presenter),
+			presenterAdded.IsOnlineModeEnabled
 				? Task.WhenAll(
 					((IReplyAgent)_debugModeRepository)
-						.Ask<FList<BreakpointLocation>>(new DebugModeRepository.LoadPossibleLocationsByComponentUId(c.ComponentUId))
+						.Ask<FList<BreakpointLocation>>(new DebugModeRepository.LoadPossibleLocationsByComponentUId(presenterAdded.ComponentUId))
 						.AsOption()
 						.Tap(possibleLocations =>
-							c.Presenter.Send(new StEditorPresenter.UpdatePossibleBreakpointLocations(
+							presenterAdded.Presenter.Send(new StEditorPresenter.UpdatePossibleBreakpointLocations(
 								possibleLocations.Select(location => location.LineNumber),
 								possibleLocations.Select(location => location.Offset)))),
 					((IReplyAgent)_debugModeRepository)
 						.Ask<Option<DebuggerLocation>>(new DebugModeRepository.LoadDebuggerLocation())
-						.Where(location => location.ComponentUId == c.ComponentUId)
-						.Tap(location => c.Presenter.Send(new StEditorPresenter.UpdateDebuggerMarkerLocation(location.LineNumber))))
+						.Where(location => location.ComponentUId == presenterAdded.ComponentUId)
+						.Tap(location => presenterAdded.Presenter.Send(new StEditorPresenter.UpdateDebuggerMarkerLocation(location.LineNumber))))
 				: Task.CompletedTask);
 
 	private Task ActualizeBreakpointLocationsBy(Guid componentUId, string fileName, IAgent presenter) =>

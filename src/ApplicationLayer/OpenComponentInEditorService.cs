@@ -216,22 +216,22 @@ internal sealed class OpenComponentInEditorService : IOpenComponentInEditorServi
 	/// Identical to CreateFunctionPresenter except for the parser and the command and saved-query
 	/// types.
 	/// </summary>
-	private Task<Result<Unit>> CreateFunctionBlockPresenter(FunctionBlockSnapshot functionSnapshot, string sourceCode) =>
+	private Task<Result<Unit>> CreateFunctionBlockPresenter(FunctionBlockSnapshot functionBlockSnapshot, string sourceCode) =>
 		Prelude.TryCatch(() => _parseSourceCodeService.ParseFunctionBlock(sourceCode))
 			.Tap(componentData =>
-					LoadComponentUIdsByNameFromAllRepositories(functionSnapshot.Name.Value)
+					LoadComponentUIdsByNameFromAllRepositories(functionBlockSnapshot.Name.Value)
 						.Then(componentWithSameNamesUIds => new PresenterManager.AddNewFunctionBlockPresenter(
-							functionSnapshot.FunctionBlockComponentUId,
+							functionBlockSnapshot.FunctionBlockComponentUId,
 							componentData,
-							functionSnapshot.Name.GetNameByFileName(),
-							functionSnapshot.Name.GetSourceCodeFileName(),
-							functionSnapshot.Name.Value,
+							functionBlockSnapshot.Name.GetNameByFileName(),
+							functionBlockSnapshot.Name.GetSourceCodeFileName(),
+							functionBlockSnapshot.Name.Value,
 							CreateNameIntersectionError(
 								componentWithSameNamesUIds.Count(),
-								functionSnapshot.Name.Value),
-							presenterAdded => HandlePresenterAdded(presenterAdded, functionSnapshot.Name.GetSourceCodeFileName())))
+								functionBlockSnapshot.Name.Value),
+							presenterAdded => HandlePresenterAdded(presenterAdded, functionBlockSnapshot.Name.GetSourceCodeFileName())))
 						.Then(command => _presenterManager.Send(command))
-						.Then(() => MarkAsSaved(new HasFunctionBlockBeenSaved(functionSnapshot), componentData, functionSnapshot.Name, functionSnapshot.FunctionBlockComponentUId)))
+						.Then(() => MarkAsSaved(new HasFunctionBlockBeenSaved(functionBlockSnapshot), componentData, functionBlockSnapshot.Name, functionBlockSnapshot.FunctionBlockComponentUId)))
 			.Map(_ => Unit.Default, CancellationToken.None);
 
 	/// <summary>

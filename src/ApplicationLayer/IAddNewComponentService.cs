@@ -16,5 +16,5 @@ public interface IAddNewComponentService
 {
     Task CreateNewProgram(string programName, Guid programComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header);
     Task CreateNewFunction(string functionName, Guid functionComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header);
-    Task CreateNewFunctionBlock(string functionBlockName, Guid functionComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header);
+    Task CreateNewFunctionBlock(string functionBlockName, Guid functionBlockComponentUId, string projectPath, ReturnAddressHeader<CreateComponentResult> header);
 }

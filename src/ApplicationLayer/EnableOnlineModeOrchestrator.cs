@@ -347,9 +347,9 @@ internal sealed class EnableOnlineModeOrchestrator : Orchestrator
         return possibleBreakpoints
             .SelectMany(possible => possible.Ranges
                 .SelectMany(range => Enumerable.Range((int)range.Start.Line, (int)(range.End.Line - range.Start.Line) + 1)
-                    .Select(lineNumber => (possible.ComponentUId, lineNumber, action: _sourceCodeLines[possible.ComponentUId][lineNumber]))
-                    .Select(tuple => tuple.action.FirstOrDefault(c => !char.IsWhiteSpace(c)).AsOption()
-                        .Map(character => new BreakpointLocation(possible.ComponentUId, tuple.lineNumber, character is '\0' ? 0 : tuple.action.IndexOf(character)))
+                    .Select(lineNumber => (possible.ComponentUId, lineNumber, line: _sourceCodeLines[possible.ComponentUId][lineNumber]))
+                    .Select(tuple => tuple.line.FirstOrDefault(c => !char.IsWhiteSpace(c)).AsOption()
+                        .Map(character => new BreakpointLocation(possible.ComponentUId, tuple.lineNumber, character is '\0' ? 0 : tuple.line.IndexOf(character)))
                         .Unwrap()))).ToFList();
     }
 

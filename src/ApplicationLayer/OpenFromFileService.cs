@@ -148,21 +148,21 @@ internal sealed class OpenFromFileService : Orchestrator
     /// Anything else produces an instance event keyed by InstanceUId, with no file name.
     /// </summary>
     private Func<Domain.Events.NameMismatchWithFileNameDetected, Task> HandleNameMismatchWithFileNameDetected(
-        Urn senderPluginName)
+        Urn senderPluginUrn)
     {
         return ev =>
         {
             NameMismatchWithFileNameDetected message = ev.ComponentName.IsElementaryComponent
                 ? new ComponentNameMismatchWithFileNameDetectedEvent
                 {
-                    SenderPluginUrn = senderPluginName,
+                    SenderPluginUrn = senderPluginUrn,
                     ComponentUId = ev.ComponentUId,
                     ComponentName = ev.ComponentName.Value,
                     FileName = ev.ComponentName.FileName
                 }
                 : new InstanceNameMismatchWithFileNameDetectedEvent
                 {
-                    SenderPluginUrn = senderPluginName,
+                    SenderPluginUrn = senderPluginUrn,
                     InstanceUId = ev.ComponentUId,
                     InstanceName = ev.ComponentName.Value
                 };

@@ -74,7 +74,7 @@ internal sealed class OpenFromFileService : Orchestrator
         IRepositoryAgent<Function> functionRepository,
         IRepositoryAgent<FunctionBlock> functionBlockRepository, IEventStore eventStore,
         IEventHandler eventHandler, IDomainHandlers domainHandlers,
-        OpenComponentContext state) : base(errorHandler, logAgent)
+        OpenComponentContext context) : base(errorHandler, logAgent)
     {
         _serializer = serializer;
         _programCodeRepo = programCodeRepository;
@@ -83,7 +83,7 @@ internal sealed class OpenFromFileService : Orchestrator
         _domainHandlers = domainHandlers;
         _functionRepo = functionRepository;
         _functionBlockRepo = functionBlockRepository;
-        _context = state;
+        _context = context;
     }
 
     /// <summary>

@@ -135,7 +135,7 @@ internal sealed class RenameComponentOrchestrator : Orchestrator
 		IAgent<Exception> errorHandler,
 		IAgent<LogMessage> logAgent,
 		IRepositoryAgent<Domain.ProgramCode.Program> programRepository,
-		RenameComponentContext state,
+		RenameComponentContext context,
 		IReplyAgent<ISerializerMessage> serializeAgent,
 		IReplyAgent presenterManager,
 		IEventHandler eventHandler,
@@ -150,7 +150,7 @@ internal sealed class RenameComponentOrchestrator : Orchestrator
 	{
 		_errorHandler = errorHandler;
 		_programRepository = programRepository;
-		_context = state;
+		_context = context;
 		_serializeAgent = serializeAgent;
 		_presenterManager = presenterManager;
 		_eventHandler = eventHandler;

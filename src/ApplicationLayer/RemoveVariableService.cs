@@ -9,7 +9,6 @@ using FunctionalProgramming;
 using System.Collections.Generic;
 using PresenterOutMessages = Messages.VariableEditorPresenter;
 using StEditor.Application.Messages;
-using ProgramCodeMessages = Messages.VariableEditorPresenter;
 using StEditor.Application.Domain.ProgramCode;
 using StEditor.Application.Domain;
 using EditorModule.Messages.Events;
@@ -69,7 +68,7 @@ internal sealed class RemoveVariableService : IRemoveVariableService
                 {
                     // A null error list is sent as an empty one, so the presenter always gets a
                     // list; the presenter is told before listeners get the removed event.
-                    await presenter.Send(new ProgramCodeMessages.RemoveVariable(variableUId, Translator.To(errors ?? Array.Empty<Domain.ProgramCode.Errors.ProgramCodeError>())));
+                    await presenter.Send(new PresenterOutMessages.RemoveVariable(variableUId, Translator.To(errors ?? Array.Empty<Domain.ProgramCode.Errors.ProgramCodeError>())));
                     await _eventHandler.Send(new VariableRemovedEvent(Constants.ProgramPluginName, variableUId, program.ProgramComponentUId));
                 },
                 ex => _errorHandler.Send(ex));

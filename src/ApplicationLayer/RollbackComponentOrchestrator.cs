@@ -228,19 +228,19 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
     }
 
     /// <summary>
-    /// Sends an update command for the component UId. Return mutates the loaded function, and
-    /// ContinueSaga and HandleFailure are the continuations for the result.
+    /// Sends an update command for the component UId. ApplyLastSavedSnapshot mutates the loaded
+    /// function, and ContinueSaga and HandleFailure are the continuations for the result.
     /// </summary>
     private Task RollbackFunction()
     {
         return _functionRepository.Send(new UpdateFunctionByComponentUId(
             _context.ComponentUId,
-            Return,
+            ApplyLastSavedSnapshot,
             null,
             ContinueSaga,
             HandleFailure));
 
-        Task Return(Function function)
+        Task ApplyLastSavedSnapshot(Function function)
         {
             // Renames only when the names differ ignoring case. For example, "MotorCtrl" against a
             // snapshot "motorctrl" leaves the name as is, and no handlers are registered and no
@@ -299,14 +299,14 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
     {
         return _functionBlockRepository.Send(new UpdateFunctionBlockByComponentUId(
             _context.ComponentUId,
-            Return,
+            ApplyLastSavedSnapshot,
             null,
             ContinueSaga,
             HandleFailure));
 
         // Mirrors the function callback: a case-insensitive comparison, a rename that keeps the
         // current file name, and FunctionBlockRenamed published as ComponentNameChangedEvent.
-        Task Return(FunctionBlock functionBlock)
+        Task ApplyLastSavedSnapshot(FunctionBlock functionBlock)
         {
             return _lastSavedFunctionBlockSnapshot
                 .ThrowIfNone<InvalidOperationException>()
@@ -409,13 +409,13 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
     private Task RollbackProgram()
     {
         return _programCodeRepository.Send(new UpdateProgramByComponentUId(
-            _context.ComponentUId, Return, null, ContinueSaga,
+            _context.ComponentUId, ApplyLastSavedSnapshot, null, ContinueSaga,
             HandleFailure));
 
         // Order matters: the URN is set, then the name is restored, then the variable plan is
         // applied. Only after that are the handlers registered and all events recorded on the
         // program dispatched.
-        Task Return(Program program)
+        Task ApplyLastSavedSnapshot(Program program)
         {
             return _lastSavedProgramSnapshot
                 .ThrowIfNone<InvalidOperationException>()

@@ -517,14 +517,14 @@ internal sealed class RollbackComponentOrchestrator : Orchestrator
         Func<string, string, Urn, FList<Guid>, FList<Guid>, Task> produceEvents)
     {
         return _oldName
-            .Map(oldName => (oldName.Value, _nameAfterRollback.Unwrap()))
+            .Map(oldName => (oldName: oldName.Value, nameAfterRollback: _nameAfterRollback.Unwrap()))
             .IfElse(
-                tuple => string.Equals(tuple.Item1, tuple.Item2.Value, StringComparison.Ordinal),
+                tuple => string.Equals(tuple.oldName, tuple.nameAfterRollback.Value, StringComparison.Ordinal),
                 _ => ContinueSaga(),
-                tuple => LoadComponentUIdsByNameFromAllRepositories(tuple.Item2.Value)
-                    .Then(componentsWithNewName => LoadComponentUIdsByNameFromAllRepositories(tuple.Item1)
+                tuple => LoadComponentUIdsByNameFromAllRepositories(tuple.nameAfterRollback.Value)
+                    .Then(componentsWithNewName => LoadComponentUIdsByNameFromAllRepositories(tuple.oldName)
                         .Then(componentsWithOldName =>
-                            produceEvents(tuple.Item1, tuple.Item2.Value, _senderPluginUrn.Unwrap(),
+                            produceEvents(tuple.oldName, tuple.nameAfterRollback.Value, _senderPluginUrn.Unwrap(),
                                 componentsWithNewName, componentsWithOldName)))
                     .Then(ContinueSaga))
             .Ignore();

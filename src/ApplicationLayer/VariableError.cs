@@ -28,7 +28,7 @@ public sealed class VariableError
         ImmutableArray<string> propertyNames,
         string message,
         string variableName,
-        string? variableTypeNameName = null,
+        string? variableTypeName = null,
         string? variableScope = null,
         string? variableProperty = null,
         string? variableDefaultValue = null)
@@ -36,7 +36,7 @@ public sealed class VariableError
         PropertyNames = propertyNames;
         Message = message;
         VariableName = variableName;
-        VariableTypeName = variableTypeNameName;
+        VariableTypeName = variableTypeName;
         VariableScope = variableScope;
         VariableProperty = variableProperty;
         VariableDefaultValue = variableDefaultValue;

@@ -37,7 +37,7 @@ internal sealed class UpdateBreakpointCollectionService : Orchestrator
     private readonly CompletionHeader _header;
 
     /// <summary>
-    /// Set only by Saga_Failure. The failure callback unwraps it, so it must be assigned before
+    /// Set only by HandleFailure. The failure callback unwraps it, so it must be assigned before
     /// SagaFailure runs.
     /// </summary>
     private Option<Exception> _failedReason;
@@ -94,7 +94,7 @@ internal sealed class UpdateBreakpointCollectionService : Orchestrator
             .Then(() => _breakpoints = debugMode.CreateSnapshot().Breakpoints)
             .Then(() => debugMode.Execute(new UpdateBreakpoints([]))),
         ContinueSaga,
-        Saga_Failure));
+        HandleFailure));
 
     /// <summary>
     /// Resets each component only once. For example, three breakpoints in two components give two
@@ -151,7 +151,7 @@ internal sealed class UpdateBreakpointCollectionService : Orchestrator
     /// <summary>
     /// Stores the exception first so that the failure callback can wrap it in a SystemErrorResult.
     /// </summary>
-    private Task Saga_Failure(Exception ex) =>
+    private Task HandleFailure(Exception ex) =>
         (_failedReason = ex).AsTask()
         .Then(SagaFailure);
 

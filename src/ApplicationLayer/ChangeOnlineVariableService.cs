@@ -38,7 +38,7 @@ internal sealed class ChangeOnlineVariableService(IEventHandler eventHandler) : 
     public Task ChangePreparedValue(Guid variableUId, string value, bool isForced, IAgent<IOnlineVariableProxyMessage> proxy, IAgent presenter) =>
         Some(value).IfElse(
             v => string.IsNullOrEmpty(v),
-            b => Task.WhenAll([
+            _ => Task.WhenAll([
                 presenter.Send(new ResetVariablePreparedValue(variableUId)),
                 _eventHandler.Send(new VariableValueWasResetEvent()
                 {

@@ -128,7 +128,7 @@ namespace StEditor.Application.Domain
         public string GetSourceCodeFileName()
         {
             // Replaces any extension with ".st" or adds it, so "Pump.prg" gives "Pump.st".
-            return Path.ChangeExtension(FileName, "st");
+            return Path.ChangeExtension(FileName, Constants.SourceCodeExtension);
         }
 
         internal string GetNameByFileName()

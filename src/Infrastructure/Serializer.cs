@@ -80,7 +80,7 @@ internal sealed class Serializer : BaseAgent<ISerializerMessage>
             Rename(command.OldFileName, command.NewFileName, command.OnSuccess, command.OnFailure));
     }
 
-    private static string SourceFileOf(string fileName) => Path.ChangeExtension(fileName, "st");
+    private static string SourceFileOf(string fileName) => Path.ChangeExtension(fileName, Constants.SourceCodeExtension);
 
     private static string DataFileOf(string fileName) => Path.ChangeExtension(fileName, "vars.json");
 
